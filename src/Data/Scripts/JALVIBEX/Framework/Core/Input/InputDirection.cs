@@ -1,0 +1,10 @@
+namespace JALVIBEX.Input
+{
+	public enum InputDirection
+	{
+		Down,
+		Left,
+		Right,
+		Up
+	}
+}

@@ -1,0 +1,11 @@
+namespace JALVIBEX.UI
+{
+	public enum ControllerType
+	{
+		Keyboard,
+		Generic_DInput,
+		Generic_Joystick,
+		XBox,
+		PS4,
+	}
+}

@@ -1,0 +1,12 @@
+using JALVIBEX.Attributes;
+
+public class ForceZoneTags : ForceZone
+{
+	[Tag]
+	public string[] m_Tags;
+
+	protected override void FixedUpdate()
+	{
+		// Do not destroy
+	}
+}

@@ -1,0 +1,6 @@
+public enum SortingLayerID
+{
+	Default = 2,
+
+	COUNT = 1000
+}
