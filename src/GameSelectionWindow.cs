@@ -485,13 +485,13 @@ public class GameSelectionWindow : BaseNavigationWindow
                 case Option.ChaosMode:
                     text = "";
 
-                    LocID l = SettingsManager.IsChaosOn ? (SettingsManager.IsChaosExtreme ? LocID.Chaos_Extreme : LocID.Chaos_On) : LocID.Chaos_Off;
+                    LocID l = SettingsManager.IsChaosOn ? (SettingsManager.IsChaosExtreme ? LocID.Setting_Extreme : LocID.Setting_ON) : LocID.Setting_OFF;
                     m_OptionInfos[i].Localize(l.ToString());
                     break;
                 case Option.Powerups:
                     text = "";
 
-                    LocID m = SettingsManager.PowerupsEnabled ? LocID.Chaos_On : LocID.Chaos_Off;
+                    LocID m = SettingsManager.PowerupsEnabled ? LocID.Setting_ON : LocID.Setting_OFF;
                     m_OptionInfos[i].Localize(m.ToString());
                     break;
             }

@@ -26,7 +26,7 @@ public class PasswordWindow : BaseNavigationWindow
 		base.Setup(i_ControllerID);
 
 		LocalizationManager.Localize(m_TitleLabel, i_IsCreate ? LocID.Online_CreatePassword : LocID.Online_EnterPassword);
-		LocalizationManager.Localize(m_5DigitDescription, i_IsCreate ? LocID.Online_CreatePassword_Desc : LocID.Online_EnterPassword_Desc);
+		LocalizationManager.Localize(m_5DigitDescription, i_IsCreate ? LocID.Online_CreatePassword_Description : LocID.Online_EnterPassword_Description);
 
 		m_DigitButtons = GetComponentsInChildren<Button>();
 		for (int i = 0; i < m_DigitButtons.Length; i++)

@@ -438,7 +438,7 @@ public class AchievementManager : Singleton<AchievementManager>
 		}
 	}
 
-	public void Add(AchievementID i_ID, int i_Value, bool i_AutoSave = true)
+	public void Add(AchievementID i_ID, int i_Value = 1, bool i_AutoSave = true)
 	{
 		Add(GetSaveInfoByID(i_ID), i_Value, i_AutoSave);
 	}

@@ -525,14 +525,14 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 			case GameSelectionLobbyWindow.Option.ChaosMode:
 			{
 				text = "";
-				LocID i_Loc = SettingsManager.IsChaosOn ? (SettingsManager.IsChaosExtreme ? LocID.Value_Extreme : LocID.Value_On) : LocID.Value_Off;
+				LocID i_Loc = SettingsManager.IsChaosOn ? (SettingsManager.IsChaosExtreme ? LocID.Setting_Extreme : LocID.Setting_ON) : LocID.Setting_OFF;
 				this.m_OptionInfos[i].Localize(i_Loc.ToString());
 				break;
 			}
 			case GameSelectionLobbyWindow.Option.Powerups:
 			{
 				text = "";
-				LocID i_Loc = SettingsManager.PowerupsEnabled ? LocID.Value_On : LocID.Value_Off;
+				LocID i_Loc = SettingsManager.PowerupsEnabled ? LocID.Setting_ON : LocID.Setting_OFF;
 				this.m_OptionInfos[i].Localize(i_Loc.ToString());
 				break;
 			}

@@ -1460,7 +1460,7 @@ public class PlayerJoin : MonoBehaviour
     }
 
     //-------------------------------------------------------------------------
-    public void OnCharacterChanged(int i_PlayerID, int i_CharacterID, bool i_JustJoined)
+    public void OnCharacterChanged(int i_PlayerID, int i_CharacterID, bool i_JustJoined = false)
     {
         if (i_CharacterID == -1)
         {

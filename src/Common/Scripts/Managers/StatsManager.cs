@@ -23,7 +23,9 @@ public class StatsManager : SceneSingleton<StatsManager>
         MultiKill,
         Stat1,
         Stat2,
-        Stat3
+        Stat3,
+        Big_Orb,
+        Small_Orb
     }
 
     [System.Serializable]

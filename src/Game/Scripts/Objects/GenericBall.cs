@@ -33,7 +33,8 @@ public class GenericBall : MonoBehaviourPunCallbacks, IPunObservable
 	{
 		PlayerCollision = 0,
 		InteractableCollision = 1,
-		ForceZone = 2
+		ForceZone = 2,
+		Hit = PlayerCollision
 	};
 
 	public TouchInfo LatestTouch

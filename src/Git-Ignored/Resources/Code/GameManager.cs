@@ -749,7 +749,7 @@ public class GameManager : Singleton<GameManager>
         m_IsRematch = false;
         m_TimesUpTimer = TIMES_UP_TIME;
         GameObject timesUp = Instantiate(Resources.Load<GameObject>(SettingsManager.IsTimeBased ? TIMES_UP_PATH : GAME_OVER_PATH));
-        timesUp.GetComponentInChildren<TextMeshProUGUI>().Localize(SettingsManager.IsTimeBased ? LocID.GameOver_TimeUp : LocID.GameOver_Victory);
+        timesUp.GetComponentInChildren<TextMeshProUGUI>().Localize(SettingsManager.IsTimeBased ? LocID.Feedback_TimeUp : LocID.Feedback_GameOver);
         Singleton<WindowManager>.Instance.AddToUI(timesUp.transform, 0);
         WwiseManager.Play(SoundID.ui_timeup);
         Destroy(timesUp, 5.0f);
@@ -762,7 +762,7 @@ public class GameManager : Singleton<GameManager>
             m_TimesUpTimer -= Time.deltaTime;
             if (m_TimesUpTimer <= 0)
             {
-                WindowID resultsWindowID = Singleton<GameModeManager>.Instance.IsTeamMode ? WindowID.TeamResultsWindow : WindowID.ResultsWindow;
+                WindowID resultsWindowID = Singleton<GameModeManager>.Instance.IsTeamMode ? WindowID.ResultWindow_Teams : WindowID.ResultWindow;
 
                 SceneSingleton<ScoreManager>.Instance.OrderByRanking(false);
                 Singleton<WindowManager>.Instance.AddWindow(resultsWindowID, -1);

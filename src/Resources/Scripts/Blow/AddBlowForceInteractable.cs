@@ -105,7 +105,7 @@ public class AddBlowForceInteractable : AddBlowForce, IStuckable
 
     protected virtual void Start()
     {
-        if (GameModeManager.CurrentGameMode == GameMode.Standard ||
+        if (GameModeManager.CurrentGameMode == GameMode.PerfectStorm ||
             GameModeManager.CurrentGameMode == GameMode.Dodgeball ||
             GameModeManager.CurrentGameMode == GameMode.SnowBallFight)
         {

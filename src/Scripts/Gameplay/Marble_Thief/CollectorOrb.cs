@@ -244,9 +244,9 @@ public class CollectorOrb : MonoBehaviourPun, IStuckable, IPunObservable
         {
             float sqrMag = m_Rigidbody.velocity.sqrMagnitude;
             if (sqrMag >= 0.1f && m_PreviousSqrVel < 0.1f)
-                m_RollSoundID = WwiseManager.Play(m_IsSmall ? SoundID.marbles_small_roll_start : SoundID.marbles_big_roll_start);
+                m_RollSoundID = WwiseManager.Play(m_IsSmall ? SoundID.marbles_small_roll_loop : SoundID.marbles_big_roll_loop);
             else if (sqrMag < 0.1f && m_PreviousSqrVel >= 0.1f)
-                WwiseManager.Play(m_IsSmall ? SoundID.marbles_small_roll_end : SoundID.marbles_big_roll_end);
+                WwiseManager.Play(m_IsSmall ? SoundID.marbles_small_roll_loop_stop : SoundID.marbles_big_roll_loop_stop);
 
             float minVelForMaxRTPC = 0.1f;
             float maxVelForMaxRTPC = 30f;
@@ -262,7 +262,7 @@ public class CollectorOrb : MonoBehaviourPun, IStuckable, IPunObservable
             {
                 m_WasTouchingGround = false;
                 m_PreviousSqrVel = 0f;
-                WwiseManager.Play(m_IsSmall ? SoundID.marbles_small_roll_end : SoundID.marbles_big_roll_end);
+                WwiseManager.Play(m_IsSmall ? SoundID.marbles_small_roll_loop_stop : SoundID.marbles_big_roll_loop_stop);
             }
         }
 
@@ -276,7 +276,7 @@ public class CollectorOrb : MonoBehaviourPun, IStuckable, IPunObservable
     private void OnIdleExit()
     {
         WwiseManager.Stop(m_RollSoundID);
-        WwiseManager.Play(m_IsSmall ? SoundID.marbles_small_roll_end : SoundID.marbles_big_roll_end);
+        WwiseManager.Play(m_IsSmall ? SoundID.marbles_small_roll_loop_stop : SoundID.marbles_big_roll_loop_stop);
     }
 
     private void OnInTubeEnter()

@@ -26,12 +26,12 @@ public abstract class BaseNavigationWindow : BaseWindow
     [SerializeField]
     protected GameObject    m_FirstSelected;
     
-    protected readonly int  SELECTED_HASH	    = Animator.StringToHash("Selected");
-    protected readonly int  UNSELECTED_HASH	    = Animator.StringToHash("Unselected");
-    protected readonly int  DISABLED_HASH	    = Animator.StringToHash("Disabled");
-    protected readonly int  PRESSED_HASH	    = Animator.StringToHash("Pressed");
-    protected readonly int  LEFT_HASH 	        = Animator.StringToHash("Left");
-    protected readonly int  RIGHT_HASH 	        = Animator.StringToHash("Right");
+    protected static readonly int  SELECTED_HASH	    = Animator.StringToHash("Selected");
+    protected static readonly int  UNSELECTED_HASH	    = Animator.StringToHash("Unselected");
+    protected static readonly int  DISABLED_HASH	    = Animator.StringToHash("Disabled");
+    protected static readonly int  PRESSED_HASH	    = Animator.StringToHash("Pressed");
+    protected static readonly int  LEFT_HASH 	        = Animator.StringToHash("Left");
+    protected static readonly int  RIGHT_HASH 	        = Animator.StringToHash("Right");
 
     protected bool          m_LockNavigation;
     protected bool          m_LockInput;

@@ -103,7 +103,7 @@ public class BaseEnvironment : MonoBehaviour, IDestructable
             m_ShatterGroup.SetActive(false);
         }
 
-        if (JALVIBEX.OnlineManager.IsConnected)
+        if (OnlineManager.IsConnected)
         {
             Photon.Pun.PhotonView photonView = GetComponent<Photon.Pun.PhotonView>();
             if (photonView != null)

@@ -270,7 +270,7 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 				PlayerJoin playerJoinByID = GetPlayerJoinByID(i_ControllerID);
 				if (playerJoinByID != null && playerJoinByID.InSelectionState)
 				{
-					Lock(i_Locked: true, i_PlaySound: true, i_PlaySoundOnUnlock: false);
+					Lock(true, true, false);
 					m_GoToNextWindow = false;
 					base.OnBackButtonPressed(i_ControllerID, i_PlaySound: false);
 					WwiseManager.Play(SoundID.ui_menu_navigation_back);
@@ -299,7 +299,7 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 							{
 								m_PlayerJoins[i].enabled = false;
 							}
-							Lock(i_Locked: true, i_PlaySound: true, i_PlaySoundOnUnlock: false);
+							Lock(true, true, false);
 							Singleton<WindowManager>.Instance.AddWindow(WindowID.SelectSidesConfirmationPopup, -1, i_PlayForwardSound: false);
 							SelectSidesConfirmationWindow obj = (SelectSidesConfirmationWindow)Singleton<WindowManager>.Instance.GetWindow(WindowID.SelectSidesConfirmationPopup);
 							obj.Setup(m_MainControllerID);
@@ -309,7 +309,7 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 							break;
 						}
 					}
-					Lock(i_Locked: true, i_PlaySound: true, i_PlaySoundOnUnlock: false);
+					Lock(true, true, false);
 					m_GoToNextWindow = false;
 					base.OnBackButtonPressed(i_ControllerID);
 				}
@@ -318,7 +318,7 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 		case WindowType.OnlineLocalPlayers:
 			if (m_MainControllerID == i_ControllerID && !(Singleton<WindowManager>.Instance.GetWindow(WindowID.MessagePopup) != null))
 			{
-				Lock(i_Locked: true, i_PlaySound: true, i_PlaySoundOnUnlock: false);
+				Lock(true, true, false);
 				m_GoToNextWindow = false;
 				base.OnBackButtonPressed(i_ControllerID);
 			}
@@ -516,7 +516,7 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 		obj.Setup(m_MainControllerID);
 		obj.m_OnClickYes = (System.Action)System.Delegate.Combine(obj.m_OnClickYes, new System.Action(OnConfirmationClickYes));
 		obj.m_OnFadeOutDone = (System.Action)System.Delegate.Combine(obj.m_OnFadeOutDone, new System.Action(OnConfirmationFadeOutDone));
-		Lock(i_Locked: true, i_PlaySound: true, i_PlaySoundOnUnlock: false);
+		Lock(true, true, false);
 		for (int i = 0; i < m_PlayerJoins.Length; i++)
 		{
 			m_PlayerJoins[i].enabled = false;
@@ -566,7 +566,7 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 
 	private void OnConfirmationFadeOutDone()
 	{
-		Lock(i_Locked: false, i_PlaySound: false, i_PlaySoundOnUnlock: false);
+		Lock(false, false, false);
 		for (int i = 0; i < m_PlayerJoins.Length; i++)
 		{
 			m_PlayerJoins[i].enabled = true;
@@ -688,7 +688,7 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 			{
 				characterIndex = -1;
 			}
-			m_PlayerJoins[i].ForceCharacter(characterIndex, i_SkinIDs[i], i_Customizing: false, i_SkipIntro);
+			m_PlayerJoins[i].ForceCharacter(characterIndex, i_SkinIDs[i], false, i_SkipIntro);
 		}
 	}
 

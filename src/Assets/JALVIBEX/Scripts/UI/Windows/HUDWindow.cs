@@ -51,7 +51,7 @@ public class HUDWindow : BaseWindow
 	{
 		base.Awake();
 
-		m_FrameData = UIData.Load<UIData>((Singleton<GameModeManager>.Instance.IsTeamMode) ? UIID.HUDWindow_FramesTeam : UIID.HUDWindow_Frames);
+		m_FrameData = UIData.Load<UIData>((Singleton<GameModeManager>.Instance.IsTeamMode) ? UIID.HUDWindow_Team_Frame : UIID.HUDWindow_Frame);
 		m_RingData = UIData.Load<UIData>(UIID.HUDWindow_Ring);
 
 		// Join In/Drop
@@ -226,7 +226,7 @@ public class HUDWindow : BaseWindow
 	
 	private void AddHUDTeam(TeamID i_TeamID, UIData i_ControllerData, UIData i_CPUControllerData)
 	{
-		GameObject hudTeamGO = Instantiate((i_TeamID == TeamID.BLUE) ? m_LeftTeamHUDPrefab : m_RightTeamHUDPrefab);
+		GameObject hudTeamGO = Instantiate((i_TeamID == TeamID.Blue) ? m_LeftTeamHUDPrefab : m_RightTeamHUDPrefab);
 		Transform layoutTR = ((m_HUDPlayers.Count % 2) == 0) ? m_LeftLayoutTR : m_RightLayoutTR;
 
 		hudTeamGO.transform.SetParent(layoutTR, false);
@@ -234,7 +234,7 @@ public class HUDWindow : BaseWindow
 		HUDPlayer hudTeam = hudTeamGO.GetComponent<HUDPlayer>();
 		if (TeamLevelManager.Exists() == true)
 		{
-			List<JALVIBEX.Player> playersInTeam = (i_TeamID == TeamID.BLUE) ? TeamLevelManager.Instance.BlueTeamPlayers : TeamLevelManager.Instance.RedTeamPlayers;
+			List<JALVIBEX.Player> playersInTeam = (i_TeamID == TeamID.Blue) ? TeamLevelManager.Instance.BlueTeamPlayers : TeamLevelManager.Instance.RedTeamPlayers;
 			for (int i = 0; i < playersInTeam.Count; i++)
 			{
 				CharacterVisuals characterVisuals = playersInTeam[i].GetComponent<CharacterVisuals>();
@@ -253,7 +253,7 @@ public class HUDWindow : BaseWindow
 		HUDPlayer hudPlayer = null;
 		if (Singleton<GameModeManager>.Instance.IsTeamMode)
 		{
-			int index = (TeamLevelManager.Instance.GetTeamID(i_Player.PlayerID) == TeamID.BLUE) ? 0 : 1;
+			int index = (TeamLevelManager.Instance.GetTeamID(i_Player.PlayerID) == TeamID.Blue) ? 0 : 1;
 			hudPlayer = m_HUDPlayers[index];
 		}
 		else
@@ -269,7 +269,7 @@ public class HUDWindow : BaseWindow
 		HUDPlayer hudPlayer = null;
 		if (Singleton<GameModeManager>.Instance.IsTeamMode)
 		{
-			int index = (TeamLevelManager.Instance.GetTeamID(i_Player.PlayerID) == TeamID.BLUE) ? 0 : 1;
+			int index = (TeamLevelManager.Instance.GetTeamID(i_Player.PlayerID) == TeamID.Blue) ? 0 : 1;
 			hudPlayer = m_HUDPlayers[index];
 		}
 		else
@@ -297,7 +297,7 @@ public class HUDWindow : BaseWindow
 			{
 				TeamID teamID = TeamLevelManager.Instance.GetTeamID(i_PlayerID);
 				index = TeamLevelManager.Instance.GetPlayerIDInTeam(i_PlayerID, teamID);
-				int teamIndex = (teamID == TeamID.BLUE) ? 0 : 1;
+				int teamIndex = (teamID == TeamID.Blue) ? 0 : 1;
 				hudPlayer = m_HUDPlayers[teamIndex];
 			}
 			else

@@ -83,7 +83,7 @@ public class PlayerManager : Singleton<PlayerManager>
         }
         return null;
     }
-    public static MenuPlayerInfo GetMenuInfoByID(int i_PlayerID, bool i_Players, bool i_CPU = false)
+    public static MenuPlayerInfo GetMenuInfoByID(int i_PlayerID, bool i_Players = true, bool i_CPU = false)
     {
         if (i_Players)
         {

@@ -546,12 +546,12 @@ public class SoccerLevelManager : TeamLevelManager
         SoundID soundTG = SoundID.COUNT, soundHG = SoundID.COUNT;
         if (GameModeManager.CurrentGameMode == GameMode.Soccer)
         {
-            soundTG = i_DoublePoints == false ? SoundID.sportsball_goal_teamA : SoundID.sportsball_golden_goal_teamA;
+            soundTG = i_DoublePoints == false ? SoundID.sportsball_goal : SoundID.sportsball_goal_golden;
             soundHG = SoundID.sportsball_goal_message;
         }
         else
         {
-            soundTG = i_DoublePoints == false ? SoundID.icehockey_goal_teamA : SoundID.icehockey_golden_goal_teamA;
+            soundTG = i_DoublePoints == false ? SoundID.airhockey_goal : SoundID.airhockey_goal_golden;
             soundHG = SoundID.airhockey_goal_message;
         }
         WwiseManager.Play(soundTG);
@@ -590,11 +590,11 @@ public class SoccerLevelManager : TeamLevelManager
             bool isRecover = GameManager.IsInDemoState == false;
             if (i_IsInitial)
             {
-                m_CurrentBall.Reposition(pos, isOnlyReposition: false, i_OnRepositionEnd: null, i_PlayParticles: isRecover);
+                m_CurrentBall.Reposition(pos, false, null, isRecover);
             }
             else
             {
-                m_CurrentBall.Reposition(pos, isOnlyReposition: false, i_OnRepositionEnd: UpdateBallInfos, i_PlayParticles: isRecover);
+                m_CurrentBall.Reposition(pos, false, UpdateBallInfos, isRecover);
             }
         }
         if (specialType == SoccerBall.SpecialType.DoublePoints)

@@ -525,5 +525,20 @@ public enum LocID
 	AccessorySet_14Astronaut,
 	AccessorySet_15Pool,
 	AccessorySet_16Hockey,
+
+	Setting_GamePad, // Gamepad
+	Setting_KeyboardOrStick, // Keyboard or stick
+	Text_JoinedSinglePlayerSingular, // {0} player joined
+	Text_JoinedSinglePlayerMultiple, // {0} players joined
+	Text_OptionGameTypeIndividual, // Free for all
+	Text_OptionGameTypeTeams, // Teams
+	UI_1v1, // 1 vs 1
+	UI_1v1or2v2, // 1 vs 1 or 2 vs 2
+	UI_HumanPlayer, // Human player
+	UI_HumanPlayers, // Human players
+	UI_CharacterSelect_ArePlayersReady, // Are all players ready?
+	UI_CharacterSelect_LoadCharacter, // Loading character
+	UI_GameRules_Time, // Most points before time runs out
+	UI_GameRules_Stock, // Last one standing
 	COUNT = 1000
 }

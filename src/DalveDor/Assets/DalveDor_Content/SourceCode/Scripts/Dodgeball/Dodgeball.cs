@@ -53,7 +53,7 @@ public class Dodgeball : GenericBall, IStuckable
 
     public bool IsAvailable(TeamID i_TeamID)
     {
-        return ((i_TeamID == TeamID.BLUE) ? transform.position.x <= 0f : transform.position.x >= 0f)
+        return ((i_TeamID == TeamID.Blue) ? transform.position.x <= 0f : transform.position.x >= 0f)
              && !m_Rigidbody.isKinematic;
     }
 

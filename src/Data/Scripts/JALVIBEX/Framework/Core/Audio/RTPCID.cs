@@ -49,4 +49,16 @@ public enum RTPCID
 
 	/// <summary> SFX Volume RTPC. This RTPC is dependent on the sound setting in the option explicitly. It is not the WWIse sound engine's volume. Start at 100.</summary>
 	SFXVolume = 15,
+
+	/// <summary> Force of a blow on an object, outside Air Hockey. Induces SFX variation. </summary>
+	Global_Parameter_Player_Force_Hit = 16,
+
+	/// <summary> Air Hockey : Force of a blow on the puck. Induces SFX variation. </summary>
+	Global_Parameter_Player_Stick_Hit = 17,
+
+	/// <summary> Air Hockey : Intensity of the puck hitting a post. </summary>
+	object_hit_post_Hockey_Intensity = 18,
+
+	/// <summary> Snowball Fight : Intensity of a ball hitting a post. </summary>
+	object_hit_post_SnowballFight_Intensity = 19,
 }

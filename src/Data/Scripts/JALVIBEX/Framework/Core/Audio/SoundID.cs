@@ -388,5 +388,47 @@ public enum SoundID
 	/// <summary> Triggers Resuming The Music and SFX </summary>
 	ResumeMaster = 208,
 
+	/// <summary> Marble Thief : a big marble hit by a blow. </summary>
+	MarbleThief_Marble_Collision = 209,
+
+	/// <summary> Marble Thief : a small marble hit by a blow. </summary>
+	Marble_Thief_Chariot = 210,
+
+	/// <summary> Air Hockey : the puck hits a post. RTPC object_hit_post_Hockey_Intensity. </summary>
+	global_object_hockey_post_play = 211,
+
+	/// <summary> Snowball Fight : a ball hits a post. RTPC object_hit_post_SnowballFight_Intensity. </summary>
+	global_object_snowballfight_post_play = 212,
+
+	/// <summary> Snowball Fight : a small snowball hits a player or a ball. </summary>
+	global_object_snowball_hit_ball_lvl0_play = 213,
+
+	/// <summary> Snowball Fight : a medium snowball hits a player or a ball. </summary>
+	global_object_snowball_hit_ball_lvl1_play = 214,
+
+	/// <summary> Snowball Fight : a big snowball hits a player or a ball. </summary>
+	global_object_snowball_hit_ball_lvl2_play = 215,
+
+	/// <summary> Snowball Fight : a small snowball hits the environment. </summary>
+	global_object_snowball_hit_environment_lvl0_play = 216,
+
+	/// <summary> Snowball Fight : a medium snowball hits the environment. </summary>
+	global_object_snowball_hit_environment_lvl1_play = 217,
+
+	/// <summary> Snowball Fight : a big snowball hits the environment. </summary>
+	global_object_snowball_hit_environment_lvl2_play = 218,
+
+	/// <summary> UI : a setting changed on the game page. </summary>
+	ui_menu_navigation = 219,
+
+	/// <summary> UI : a setting slid on the settings page. </summary>
+	ui_menu_slider = 220,
+
+	/// <summary> UI : a value changed on the game page of the lobby. </summary>
+	ui_menu_value_change = 221,
+
+	/// <summary> UI : a value changed on the settings page of the lobby. </summary>
+	ui_menu_settings_value_change = 222,
+
 	COUNT = 1000,
 }

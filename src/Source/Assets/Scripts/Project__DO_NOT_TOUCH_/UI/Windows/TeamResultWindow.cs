@@ -104,7 +104,7 @@ public class TeamResultWindow : BaseWindow
 	private bool[] m_TeamPanelActiveState = new bool[2] { false, false };
 	private bool m_DrawTextActiveState = false;
 
-	private TeamID m_WinningTeam = TeamID.Invalid;
+	private TeamID m_WinningTeam = TeamID.NONE;
 
 	private List<UIResultCharacter> m_WinningCharacters = new List<UIResultCharacter>();
 

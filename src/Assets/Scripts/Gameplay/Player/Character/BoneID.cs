@@ -1,0 +1,7 @@
+public enum BoneID
+{
+    Root,
+    Spine,
+    Head,
+    Blower,
+}

@@ -1,0 +1,7 @@
+using System;
+
+// Marks a method called by an animation event.
+[AttributeUsage(AttributeTargets.Method)]
+public class AnimatorEventAttribute : Attribute
+{
+}

@@ -1,0 +1,190 @@
+// A stand-in for the Unity engine's physics module, written from this project's callers.
+using System;
+
+namespace UnityEngine
+{
+    /// A collider is the world-space box that bounds its shape.
+    public class Collider : Component
+    {
+        [SerializeField] private bool m_Enabled = true;
+        [SerializeField] private bool m_IsTrigger = false;
+        [SerializeField] private PhysicMaterial m_Material;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set { m_Enabled = value; }
+        }
+
+        public bool isTrigger
+        {
+            get { return m_IsTrigger; }
+            set { m_IsTrigger = value; }
+        }
+
+        public Rigidbody attachedRigidbody
+        {
+            get { return GetComponentInParent<Rigidbody>(); }
+        }
+
+        /// The material shared with other colliders; a blank one when none was set.
+        public PhysicMaterial sharedMaterial
+        {
+            get
+            {
+                if (m_Material == null)
+                {
+                    m_Material = new PhysicMaterial();
+                }
+                return m_Material;
+            }
+            set { m_Material = value; }
+        }
+
+        /// This collider's own copy of its material, made on first use.
+        public PhysicMaterial material
+        {
+            get
+            {
+                PhysicMaterial l_Shared = sharedMaterial;
+                if (!l_Shared.m_IsInstance)
+                {
+                    m_Material = l_Shared.Copy();
+                }
+                return m_Material;
+            }
+            set { m_Material = value; }
+        }
+
+        public Bounds bounds
+        {
+            get { return WorldBounds(LocalCenter, LocalExtents); }
+        }
+
+        internal bool IsLive
+        {
+            get { return m_Enabled && this != null && gameObject != null && gameObject.activeInHierarchy; }
+        }
+
+        internal virtual Vector3 LocalCenter => Vector3.zero;
+        internal virtual Vector3 LocalExtents => Vector3.zero;
+
+        /// The box of the given local shape, scaled, turned and placed by the transform.
+        private Bounds WorldBounds(Vector3 i_Center, Vector3 i_Extents)
+        {
+            Transform l_Transform = transform;
+            Quaternion l_Rotation = l_Transform.rotation;
+            Vector3 l_Extents = Vector3.Scale(i_Extents, l_Transform.lossyScale);
+            Vector3 l_X = l_Rotation * new Vector3(l_Extents.x, 0f, 0f);
+            Vector3 l_Y = l_Rotation * new Vector3(0f, l_Extents.y, 0f);
+            Vector3 l_Z = l_Rotation * new Vector3(0f, 0f, l_Extents.z);
+            Vector3 l_WorldExtents = new Vector3(
+                Math.Abs(l_X.x) + Math.Abs(l_Y.x) + Math.Abs(l_Z.x),
+                Math.Abs(l_X.y) + Math.Abs(l_Y.y) + Math.Abs(l_Z.y),
+                Math.Abs(l_X.z) + Math.Abs(l_Y.z) + Math.Abs(l_Z.z));
+            return new Bounds(l_Transform.TransformPoint(i_Center), l_WorldExtents * 2f);
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        [SerializeField] private Vector3 m_Center = Vector3.zero;
+        [SerializeField] private Vector3 m_Size = Vector3.one;
+
+        public Vector3 center
+        {
+            get { return m_Center; }
+            set { m_Center = value; }
+        }
+
+        public Vector3 size
+        {
+            get { return m_Size; }
+            set { m_Size = value; }
+        }
+
+        internal override Vector3 LocalCenter => m_Center;
+        internal override Vector3 LocalExtents => new Vector3(Math.Abs(m_Size.x), Math.Abs(m_Size.y), Math.Abs(m_Size.z)) * 0.5f;
+    }
+
+    public class SphereCollider : Collider
+    {
+        [SerializeField] private Vector3 m_Center = Vector3.zero;
+        [SerializeField] private float m_Radius = 0.5f;
+
+        public Vector3 center
+        {
+            get { return m_Center; }
+            set { m_Center = value; }
+        }
+
+        public float radius
+        {
+            get { return m_Radius; }
+            set { m_Radius = value; }
+        }
+
+        internal override Vector3 LocalCenter => m_Center;
+
+        internal override Vector3 LocalExtents
+        {
+            get
+            {
+                // A sphere stays round: its largest scale axis sets its size.
+                Vector3 l_Scale = transform.lossyScale;
+                float l_Max = Math.Max(Math.Abs(l_Scale.x), Math.Max(Math.Abs(l_Scale.y), Math.Abs(l_Scale.z)));
+                float r = Math.Abs(m_Radius);
+                return new Vector3(
+                    l_Scale.x != 0f ? r * l_Max / Math.Abs(l_Scale.x) : 0f,
+                    l_Scale.y != 0f ? r * l_Max / Math.Abs(l_Scale.y) : 0f,
+                    l_Scale.z != 0f ? r * l_Max / Math.Abs(l_Scale.z) : 0f);
+            }
+        }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        [SerializeField] private Vector3 m_Center = Vector3.zero;
+        [SerializeField] private float m_Radius = 0.5f;
+        [SerializeField] private float m_Height = 2f;
+        [SerializeField] private int m_Direction = 1;
+
+        public Vector3 center
+        {
+            get { return m_Center; }
+            set { m_Center = value; }
+        }
+
+        public float radius
+        {
+            get { return m_Radius; }
+            set { m_Radius = value; }
+        }
+
+        public float height
+        {
+            get { return m_Height; }
+            set { m_Height = value; }
+        }
+
+        /// The axis the capsule lies along: 0 = x, 1 = y, 2 = z.
+        public int direction
+        {
+            get { return m_Direction; }
+            set { m_Direction = value; }
+        }
+
+        internal override Vector3 LocalCenter => m_Center;
+
+        internal override Vector3 LocalExtents
+        {
+            get
+            {
+                float r = Math.Abs(m_Radius);
+                Vector3 l_Extents = new Vector3(r, r, r);
+                l_Extents[Mathf.Clamp(m_Direction, 0, 2)] = Math.Max(Math.Abs(m_Height) * 0.5f, r);
+                return l_Extents;
+            }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+// A stand-in for UnityEngine.UI.Button, written from this project's callers.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Button : Selectable
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get { return m_OnClick; }
+            set { m_OnClick = value; }
+        }
+    }
+}

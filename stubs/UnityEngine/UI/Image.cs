@@ -1,0 +1,14 @@
+// A stand-in for UnityEngine.UI.Image, written from this project's callers.
+namespace UnityEngine.UI
+{
+    public class Image : MaskableGraphic
+    {
+        [SerializeField] private Sprite m_Sprite;
+
+        public Sprite sprite
+        {
+            get { return m_Sprite; }
+            set { m_Sprite = value; }
+        }
+    }
+}

@@ -1,0 +1,65 @@
+// A stand-in for Wwise's AkSoundEngine, written from this project's callers.
+using System;
+using UnityEngine;
+
+public enum AKRESULT
+{
+    AK_Success = 1,
+    AK_Fail = 2,
+}
+
+// Plays nothing: keeps what was posted, set and loaded in AkStandIn, where a caller can read it.
+public static class AkSoundEngine
+{
+    public static uint PostEvent(string in_pszEventName, GameObject in_gameObjectID)
+    {
+        return AkStandIn.Post(in_pszEventName, in_gameObjectID);
+    }
+
+    public static AKRESULT StopPlayingID(uint in_playingID)
+    {
+        AkStandIn.Stop(in_playingID);
+        return AKRESULT.AK_Success;
+    }
+
+    public static AKRESULT SetRTPCValue(string in_pszRtpcName, float in_value)
+    {
+        AkStandIn.SetRTPC(in_pszRtpcName, in_value, null);
+        return AKRESULT.AK_Success;
+    }
+
+    public static AKRESULT SetRTPCValue(string in_pszRtpcName, float in_value, GameObject in_gameObjectID)
+    {
+        AkStandIn.SetRTPC(in_pszRtpcName, in_value, in_gameObjectID);
+        return AKRESULT.AK_Success;
+    }
+
+    public static AKRESULT SetState(string in_pszStateGroup, string in_pszState)
+    {
+        AkStandIn.SetState(in_pszStateGroup, in_pszState);
+        return AKRESULT.AK_Success;
+    }
+
+    public static AKRESULT LoadBank(string in_pszString, out uint out_bankID)
+    {
+        out_bankID = AkStandIn.LoadBank(in_pszString);
+        return AKRESULT.AK_Success;
+    }
+
+    public static AKRESULT UnloadBank(string in_pszString, IntPtr in_pInMemoryBankPtr)
+    {
+        return AkStandIn.UnloadBank(in_pszString) ? AKRESULT.AK_Success : AKRESULT.AK_Fail;
+    }
+
+    public static AKRESULT Suspend(bool in_bRenderAnyway = false)
+    {
+        AkStandIn.SetSuspended(true);
+        return AKRESULT.AK_Success;
+    }
+
+    public static AKRESULT WakeupFromSuspend()
+    {
+        AkStandIn.SetSuspended(false);
+        return AKRESULT.AK_Success;
+    }
+}
