@@ -8,6 +8,7 @@ public class Geyser : MonoBehaviour
     [SerializeField] private float m_Force = 30f;
     [SerializeField] private float m_OutwardForce = 10f;
     [SerializeField] private float m_Duration = 0.5f;
+    [SerializeField] private float m_Lifetime = 3f;
 
     private readonly List<Rigidbody> m_Pushed = new List<Rigidbody>();
     private readonly Collider[] m_Results = new Collider[16];
@@ -18,6 +19,11 @@ public class Geyser : MonoBehaviour
     private void OnEnable()
     {
         m_Timer = m_Duration;
+    }
+
+    private void Start()
+    {
+        Destroy(gameObject, m_Lifetime);
     }
 
     public void LockDirection()

@@ -17,11 +17,6 @@ namespace UnityEngine
             get { return Path.Combine(Engine.DataPath, "StreamingAssets"); }
         }
 
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
         public static string version
         {
             get { return Engine.Version; }

@@ -11,7 +11,7 @@ namespace UnityEngine
         private static readonly List<AssetBundle> s_LoadedBundles = new List<AssetBundle>();
 
         private string m_Folder;
-        private readonly Dictionary<string, Object> m_Assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, List<Object>> m_Assets = new Dictionary<string, List<Object>>(StringComparer.OrdinalIgnoreCase);
 
         public static AssetBundle LoadFromFile(string path)
         {
@@ -112,15 +112,21 @@ namespace UnityEngine
         private Object LoadAssetFile(string i_File, Type i_Type)
         {
             string key = Path.GetFileNameWithoutExtension(i_File);
-            Object asset;
-            if (!m_Assets.TryGetValue(key, out asset) || asset.m_Destroyed)
+            List<Object> loaded;
+            if (!m_Assets.TryGetValue(key, out loaded))
+            {
+                loaded = new List<Object>();
+                m_Assets[key] = loaded;
+            }
+            Object asset = JsonAssets.FindLoaded(loaded, i_Type);
+            if (asset == null)
             {
                 asset = JsonAssets.LoadFile(i_File, i_Type, key);
                 if (asset == null)
                 {
                     return null;
                 }
-                m_Assets[key] = asset;
+                loaded.Add(asset);
             }
             GameObject go = asset as GameObject;
             if (go != null && typeof(Component).IsAssignableFrom(i_Type))
@@ -135,7 +141,7 @@ namespace UnityEngine
             return LoadAsset(name, typeof(T)) as T;
         }
 
-        public Object LoadAsset(string name, Type type)
+        internal Object LoadAsset(string name, Type type)
         {
             if (m_Destroyed || string.IsNullOrEmpty(name))
             {
@@ -159,7 +165,7 @@ namespace UnityEngine
             return Array.ConvertAll(LoadAllAssets(typeof(T)), asset => (T)asset);
         }
 
-        public Object[] LoadAllAssets(Type type)
+        internal Object[] LoadAllAssets(Type type)
         {
             List<Object> assets = new List<Object>();
             if (m_Destroyed)
@@ -197,9 +203,12 @@ namespace UnityEngine
             s_LoadedBundles.Remove(this);
             if (unloadAllLoadedObjects)
             {
-                foreach (Object asset in m_Assets.Values)
+                foreach (List<Object> loaded in m_Assets.Values)
                 {
-                    asset.m_Destroyed = true;
+                    foreach (Object asset in loaded)
+                    {
+                        asset.m_Destroyed = true;
+                    }
                 }
             }
             m_Assets.Clear();

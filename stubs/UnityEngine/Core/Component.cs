@@ -69,21 +69,6 @@ namespace UnityEngine
         {
             return m_GameObject.GetComponentInParent<T>();
         }
-
-        public void SendMessage(string methodName)
-        {
-            m_GameObject.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            m_GameObject.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            m_GameObject.SendMessage(methodName, value, options);
-        }
     }
 
     public class Behaviour : Component

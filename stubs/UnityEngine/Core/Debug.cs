@@ -16,11 +16,6 @@ namespace UnityEngine
             Write("Log", message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write("Log", message);
-        }
-
         public static void LogWarning(object message)
         {
             Write("Warning", message);
@@ -55,11 +50,6 @@ namespace UnityEngine
                 where = " " + frames[0].Trim();
             }
             Write("Exception", shown.GetType().FullName + ": " + shown.Message + where);
-        }
-
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace UnityEngine
         private static readonly List<GameObject> s_Roots = new List<GameObject>();
         private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         private static readonly List<KeyValuePair<Object, double>> s_PendingDestroys = new List<KeyValuePair<Object, double>>();
-        private static readonly Dictionary<string, MethodInfo> s_Messages = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string), MethodInfo> s_Messages = new Dictionary<(Type, string), MethodInfo>();
 
         // The frame
 
@@ -91,12 +91,6 @@ namespace UnityEngine
             {
                 s_InFrame = false;
             }
-        }
-
-        /// <summary>Opens the first scene of the build list (SceneManager.LoadScene(0)).</summary>
-        public static void LoadFirstScene()
-        {
-            SceneManager.LoadScene(0);
         }
 
         /// <summary>Sends OnApplicationFocus(i_Focus) to every live behaviour.</summary>
@@ -190,7 +184,7 @@ namespace UnityEngine
 
         private static MethodInfo FindMessage(Type i_Type, string i_Name)
         {
-            string key = i_Type.AssemblyQualifiedName + ":" + i_Name;
+            (Type, string) key = (i_Type, i_Name);
             MethodInfo found;
             if (s_Messages.TryGetValue(key, out found))
             {
@@ -330,28 +324,32 @@ namespace UnityEngine
             return roots;
         }
 
-        internal static IEnumerable<Object> FindObjects(Type i_Type, bool i_IncludeInactive)
+        internal static List<Object> FindObjects(Type i_Type, bool i_IncludeInactive)
         {
+            List<Object> found = new List<Object>();
             bool wantsGameObject = i_Type == typeof(GameObject);
-            foreach (GameObject go in LiveGameObjects())
+            for (int i = 0; i < s_GameObjects.Count; i++)
             {
-                if (!i_IncludeInactive && !go.activeInHierarchy)
+                GameObject go = s_GameObjects[i];
+                if (go.m_Destroyed || go.m_Dormant || (!i_IncludeInactive && !go.activeInHierarchy))
                 {
                     continue;
                 }
                 if (wantsGameObject)
                 {
-                    yield return go;
+                    found.Add(go);
                     continue;
                 }
-                foreach (Component component in go.m_Components.ToArray())
+                List<Component> components = go.m_Components;
+                for (int j = 0; j < components.Count; j++)
                 {
-                    if (!component.m_Destroyed && i_Type.IsInstanceOfType(component))
+                    if (!components[j].m_Destroyed && i_Type.IsInstanceOfType(components[j]))
                     {
-                        yield return component;
+                        found.Add(components[j]);
                     }
                 }
             }
+            return found;
         }
 
         internal static IEnumerable<Object> FindAllObjects(Type i_Type)

@@ -1,7 +1,6 @@
 // A stand-in for UnityEngine.GameObject, written from this project's callers.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -76,11 +75,6 @@ namespace UnityEngine
                 }
                 return true;
             }
-        }
-
-        public Scene scene
-        {
-            get { return SceneManager.GetSceneByHandle(m_Transform.root.gameObject.m_SceneHandle); }
         }
 
         public void SetActive(bool value)
@@ -204,14 +198,9 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>()
         {
-            return GetComponentInParent<T>(false);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
             for (Transform t = m_Transform; t != null; t = t.m_Parent)
             {
-                if (!includeInactive && !t.m_GameObject.activeInHierarchy)
+                if (!t.m_GameObject.activeInHierarchy)
                 {
                     continue;
                 }
@@ -225,21 +214,6 @@ namespace UnityEngine
         }
 
         // Messages
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {

@@ -32,14 +32,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            if (routine != null)
-            {
-                Coroutines.Stop(this, routine);
-            }
-        }
-
         public void StopAllCoroutines()
         {
             Coroutines.StopAll(this);

@@ -91,11 +91,6 @@ namespace UnityEngine
             return Engine.Instantiate(original, parent, false, false, Vector3.zero, Quaternion.identity);
         }
 
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Engine.Instantiate(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
-        }
-
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             return Engine.Instantiate(original, null, true, true, position, rotation);
@@ -114,11 +109,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Instantiate((Object)original, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
@@ -156,11 +146,6 @@ namespace UnityEngine
             Engine.DestroyNow(obj);
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            DestroyImmediate(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             if (IsNullOrDestroyed(target))
@@ -170,50 +155,17 @@ namespace UnityEngine
             Engine.MarkDontDestroyOnLoad(target);
         }
 
-        // Find
+        // Find: objects of the loaded scenes on active GameObjects.
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            return (T)FindObjectOfType(typeof(T), false);
-        }
-
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T), includeInactive);
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            return FindObjectOfType(type, false);
-        }
-
-        public static Object FindObjectOfType(Type type, bool includeInactive)
-        {
-            foreach (Object found in Engine.FindObjects(type, includeInactive))
-            {
-                return found;
-            }
-            return null;
+            List<Object> found = Engine.FindObjects(typeof(T), false);
+            return found.Count > 0 ? (T)found[0] : null;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return FindObjectsOfType<T>(false);
-        }
-
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
-        {
-            List<T> result = new List<T>();
-            foreach (Object found in Engine.FindObjects(typeof(T), includeInactive))
-            {
-                result.Add((T)found);
-            }
-            return result.ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return new List<Object>(Engine.FindObjects(type, false)).ToArray();
+            return Engine.FindObjects(typeof(T), false).ConvertAll(found => (T)found).ToArray();
         }
     }
 }

@@ -8,7 +8,8 @@ namespace UnityEngine
     public static class Resources
     {
         // Loaded assets by path: the engine hands out the same object for the same path.
-        private static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+        // A file read as a prefab and as an asset of its own gives one object of each kind.
+        private static readonly Dictionary<string, List<Object>> s_Loaded = new Dictionary<string, List<Object>>(StringComparer.OrdinalIgnoreCase);
 
         private static string Normalize(string i_Path)
         {
@@ -57,8 +58,14 @@ namespace UnityEngine
                 return null;
             }
             string path = Normalize(i_Path);
-            Object asset;
-            if (s_Loaded.TryGetValue(path, out asset) && !asset.m_Destroyed)
+            List<Object> loaded;
+            if (!s_Loaded.TryGetValue(path, out loaded))
+            {
+                loaded = new List<Object>();
+                s_Loaded[path] = loaded;
+            }
+            Object asset = JsonAssets.FindLoaded(loaded, i_Type);
+            if (asset != null)
             {
                 return asset;
             }
@@ -72,7 +79,7 @@ namespace UnityEngine
             }
             if (asset != null)
             {
-                s_Loaded[path] = asset;
+                loaded.Add(asset);
             }
             return asset;
         }
@@ -83,12 +90,9 @@ namespace UnityEngine
             {
                 return;
             }
-            foreach (KeyValuePair<string, Object> entry in new List<KeyValuePair<string, Object>>(s_Loaded))
+            foreach (List<Object> loaded in s_Loaded.Values)
             {
-                if (ReferenceEquals(entry.Value, assetToUnload))
-                {
-                    s_Loaded.Remove(entry.Key);
-                }
+                loaded.RemoveAll(asset => ReferenceEquals(asset, assetToUnload));
             }
         }
 
@@ -111,7 +115,12 @@ namespace UnityEngine
 
         internal static IEnumerable<Object> LoadedAssets()
         {
-            return new List<Object>(s_Loaded.Values);
+            List<Object> assets = new List<Object>();
+            foreach (List<Object> loaded in s_Loaded.Values)
+            {
+                assets.AddRange(loaded);
+            }
+            return assets;
         }
 
         internal static void Clear()

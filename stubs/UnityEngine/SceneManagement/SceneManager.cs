@@ -13,43 +13,13 @@ namespace UnityEngine.SceneManagement
         Additive = 1
     }
 
-    public struct Scene : IEquatable<Scene>
+    public struct Scene
     {
         internal int m_Handle;
 
         public string name
         {
             get { return SceneManager.Info(m_Handle) != null ? SceneManager.Info(m_Handle).m_Name : null; }
-        }
-
-        public bool IsValid()
-        {
-            return SceneManager.Info(m_Handle) != null;
-        }
-
-        public bool Equals(Scene other)
-        {
-            return m_Handle == other.m_Handle;
-        }
-
-        public override bool Equals(object other)
-        {
-            return other is Scene && Equals((Scene)other);
-        }
-
-        public override int GetHashCode()
-        {
-            return m_Handle;
-        }
-
-        public static bool operator ==(Scene a, Scene b)
-        {
-            return a.m_Handle == b.m_Handle;
-        }
-
-        public static bool operator !=(Scene a, Scene b)
-        {
-            return a.m_Handle != b.m_Handle;
         }
     }
 
@@ -94,19 +64,9 @@ namespace UnityEngine.SceneManagement
             return s_Scenes.TryGetValue(i_Handle, out info) ? info : null;
         }
 
-        internal static Scene GetSceneByHandle(int i_Handle)
-        {
-            return new Scene { m_Handle = i_Handle };
-        }
-
         public static Scene GetActiveScene()
         {
             return new Scene { m_Handle = s_ActiveHandle };
-        }
-
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            LoadScene(NameOf(sceneBuildIndex));
         }
 
         // Done at the end of the frame, as the engine does; at once when no frame runs.
@@ -134,11 +94,6 @@ namespace UnityEngine.SceneManagement
             AsyncOperation operation = new AsyncOperation();
             s_Pending.Add(new Request { m_Name = sceneName, m_Operation = operation });
             return operation;
-        }
-
-        private static string NameOf(int i_BuildIndex)
-        {
-            return i_BuildIndex >= 0 && i_BuildIndex < s_BuildScenes.Length ? s_BuildScenes[i_BuildIndex] : null;
         }
 
         private static int BuildIndexOf(string i_Name)

@@ -94,7 +94,7 @@ namespace JALVIBEX
         }
 
         // Null when no pool holds that name.
-        public Transform Spawn(string i_Name, Vector3 i_Position = default, Quaternion i_Rotation = default, Transform i_Parent = null)
+        public Transform Spawn(string i_Name, Vector3 i_Position = default, Quaternion i_Rotation = default)
         {
             Pool pool;
             if (!m_Pools.TryGetValue(i_Name.ToLower(), out pool))
@@ -116,7 +116,7 @@ namespace JALVIBEX
             m_SpawnedPools[spawned] = pool;
 
             Transform spawnedTransform = spawned.transform;
-            spawnedTransform.SetParent(i_Parent != null ? i_Parent : pool.m_Container, false);
+            spawnedTransform.SetParent(pool.m_Container, false);
             spawnedTransform.position = i_Position;
             spawnedTransform.rotation = IsZero(i_Rotation) ? Quaternion.identity : i_Rotation;
             spawned.SetActive(true);
