@@ -60,6 +60,18 @@ namespace Game.Tests
 
         public string Transcript => m_Output.ToString();
 
+        // A type of this run's own game, host or stand-ins.
+        public Type GameType(string i_Name)
+        {
+            foreach (Assembly assembly in m_Context.Assemblies)
+            {
+                Type type = assembly.GetType(i_Name);
+                if (type != null)
+                    return type;
+            }
+            return null;
+        }
+
         public void Dispose()
         {
             m_Execute.Invoke(m_Host, new object[] { "quit" });

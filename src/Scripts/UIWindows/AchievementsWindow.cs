@@ -90,7 +90,7 @@ public class AchievementsWindow : BaseNavigationWindow
                 progress = info.IsFloatType ? current.ToString("0.#") + "/" + info.Target.ToString("0.#") : (int)current + "/" + (int)info.Target;
             }
 
-            string description = LocalizationManager.GetString(info.m_Description, ((int)info.Target).ToString());
+            string description = info.RealDescription;
 
             AchievementElement element = Instantiate(m_ElementPrefab, m_ElementContainer);
             element.Setup(info.RealDisplayName, description, progress, saveInfo.m_IsUnlocked);

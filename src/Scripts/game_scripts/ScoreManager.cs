@@ -72,12 +72,6 @@ public class ScoreManager : SceneSingleton<ScoreManager>
         return info;
     }
 
-    public int GetScore(int i_PlayerID)
-    {
-        int index = GetRankingIDByPlayerID(i_PlayerID);
-        return index < 0 ? 0 : m_ScoreInfos[index].m_Score;
-    }
-
     //Gives the points where the match is simulated: here offline, through the room online
     public void AddScoreFeedback(int i_PlayerID, int i_Score, bool i_IsBonus = false, bool i_IsMine = false)
     {

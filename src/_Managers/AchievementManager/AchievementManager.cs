@@ -90,6 +90,18 @@ public class AchievementManager : Singleton<AchievementManager>
 			}
 		}
 
+		public string RealDescription
+		{
+			get
+			{
+				if (!m_Category.Equals(AchievementManager.Category.General.ToString()))
+				{
+					return LocalizationManager.GetString(m_Description, GetModeNameByCategory((AchievementManager.Category)System.Enum.Parse(typeof(AchievementManager.Category), m_Category)));
+				}
+				return LocalizationManager.GetString(m_Description);
+			}
+		}
+
 		private string GetModeNameByCategory(AchievementManager.Category i_Category)
 		{
 			LocID i_Text = LocID.COUNT;

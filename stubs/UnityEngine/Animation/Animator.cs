@@ -93,7 +93,11 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void SetTrigger(int id) => SetParameter(m_Bools, id, true, AnimatorControllerParameterType.Trigger);
+        public void SetTrigger(int id)
+        {
+            SetParameter(m_Bools, id, true, AnimatorControllerParameterType.Trigger);
+            SendEvents(id);
+        }
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => SetParameter(m_Bools, id, false, AnimatorControllerParameterType.Trigger);
 
@@ -158,6 +162,22 @@ namespace UnityEngine
                 m_ShortNameHash = l_State.m_Hash,
                 m_NormalizedTime = l_State.m_Offset + (Now - l_State.m_EnterTime) * speed
             };
+        }
+
+        // The events of the clip that the trigger plays, sent at once: no clip runs here.
+        private void SendEvents(int i_Trigger)
+        {
+            if (m_Controller == null || !isActiveAndEnabled)
+            {
+                return;
+            }
+            foreach (RuntimeAnimatorController.TriggerEvent l_Event in m_Controller.m_Events)
+            {
+                if (StringToHash(l_Event.m_Trigger) == i_Trigger)
+                {
+                    gameObject.SendMessage(l_Event.m_Function, null, SendMessageOptions.DontRequireReceiver);
+                }
+            }
         }
 
         private float Now => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;

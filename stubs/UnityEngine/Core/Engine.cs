@@ -279,7 +279,11 @@ namespace UnityEngine
             }
             else
             {
-                s_Roots.Remove(i_GameObject);
+                int index = s_Roots.LastIndexOf(i_GameObject);
+                if (index >= 0)
+                {
+                    s_Roots.RemoveAt(index);
+                }
             }
         }
 
@@ -794,37 +798,42 @@ namespace UnityEngine
             go.transform.root.m_GameObject.m_SceneHandle = SceneManager.DontDestroyOnLoadHandle;
         }
 
+        private static List<KeyValuePair<MethodInfo, RuntimeInitializeLoadType>> s_InitializeMethods;
+
         // Static methods marked [RuntimeInitializeOnLoadMethod] of the loaded assemblies.
         internal static void RunInitializeMethods(RuntimeInitializeLoadType i_LoadType)
         {
-            foreach (Assembly assembly in TypeResolver.GameAssemblies())
+            if (s_InitializeMethods == null)
             {
-                Type[] types;
-                try
+                s_InitializeMethods = new List<KeyValuePair<MethodInfo, RuntimeInitializeLoadType>>();
+                foreach (Assembly assembly in TypeResolver.GameAssemblies())
                 {
-                    types = assembly.GetTypes();
-                }
-                catch (ReflectionTypeLoadException e)
-                {
-                    types = Array.FindAll(e.Types, t => t != null);
-                }
-                foreach (Type type in types)
-                {
-                    foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    foreach (Type type in TypeResolver.TypesOf(assembly))
                     {
-                        RuntimeInitializeOnLoadMethodAttribute attribute = method.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
-                        if (attribute != null && attribute.loadType == i_LoadType && method.GetParameters().Length == 0)
+                        foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         {
-                            try
+                            RuntimeInitializeOnLoadMethodAttribute attribute = method.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+                            if (attribute != null && method.GetParameters().Length == 0)
                             {
-                                method.Invoke(null, null);
-                            }
-                            catch (TargetInvocationException e)
-                            {
-                                Debug.LogException(e.InnerException ?? e);
+                                s_InitializeMethods.Add(new KeyValuePair<MethodInfo, RuntimeInitializeLoadType>(method, attribute.loadType));
                             }
                         }
                     }
+                }
+            }
+            foreach (KeyValuePair<MethodInfo, RuntimeInitializeLoadType> entry in s_InitializeMethods)
+            {
+                if (entry.Value != i_LoadType)
+                {
+                    continue;
+                }
+                try
+                {
+                    entry.Key.Invoke(null, null);
+                }
+                catch (TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException ?? e);
                 }
             }
         }

@@ -132,16 +132,7 @@ namespace UnityEngine
             {
                 return found;
             }
-            Type[] types;
-            try
-            {
-                types = i_Type.Assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                types = Array.FindAll(e.Types, t => t != null);
-            }
-            foreach (Type type in types)
+            foreach (Type type in TypeResolver.TypesOf(i_Type.Assembly))
             {
                 if (!type.IsAbstract && !type.IsInterface && !type.IsGenericTypeDefinition && i_Type.IsAssignableFrom(type)
                     && (found == null || string.CompareOrdinal(type.Name, found.Name) < 0))
@@ -269,7 +260,8 @@ namespace UnityEngine
             {
                 return null;
             }
-            Type concrete = ConcreteType(i_Type);
+            // An abstract engine type gets one of its kinds; the game's own abstract types stay null.
+            Type concrete = i_Type.IsAbstract && !IsEngineType(i_Type) ? null : ConcreteType(i_Type);
             if (concrete == null)
             {
                 return null;

@@ -15,13 +15,13 @@ public class SoccerAIBehaviour : AIBehaviour
 
     private float m_RoleCheckTimer;
     private float m_ZoneTimer;
-    private AIBlowTarget m_BlowTarget;
+    private SoccerAIBlowTarget m_BlowTarget;
 
     protected override void Awake()
     {
         base.Awake();
 
-        m_BlowTarget = new AIBlowTarget(transform, m_AIControl);
+        m_BlowTarget = new SoccerAIBlowTarget(transform, m_AIControl);
         m_BlowTarget.RegisterOnBlowCanRelease(OnBlowCanRelease);
     }
 

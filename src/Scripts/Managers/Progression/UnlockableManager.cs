@@ -103,7 +103,7 @@ public static class UnlockableManager {
                 displayInfo.m_IsUnlocked = IsGameModeUnlocked(MODES_TO_UNLOCK[i]);
                 result.Add(displayInfo);
             }
-            int l_Count = (int)GameMode.COUNT;
+            int l_Count = (int)GameMode.UNKNOWN;
             for (int i = 0; i < l_Count; ++i) {
                 GameMode l_Mode = (GameMode)i;
                 prefix = LocalizationManager.GetString(LocID.Reward_NewGameRules);

@@ -12,6 +12,12 @@ public class PhysicsEvent : MonoBehaviour
         m_OnCollisionEnter?.Invoke(i_Collision);
     }
 
+    //The step a collider comes in is already one it stays in
+    private void OnTriggerEnter(Collider i_Collider)
+    {
+        m_OnTriggerStay?.Invoke(i_Collider);
+    }
+
     private void OnTriggerStay(Collider i_Collider)
     {
         m_OnTriggerStay?.Invoke(i_Collider);

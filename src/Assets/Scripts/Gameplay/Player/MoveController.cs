@@ -6,8 +6,8 @@ public class MoveController : MonoBehaviour
     private const float MIN_DIRECTION = 0.01f;
 
     [SerializeField] private float m_Acceleration = 40f;
-    [Tooltip("How fast a speed above the walking speed (after a push) comes back to it")]
-    [SerializeField] private float m_PushedDeceleration = 8f;
+    [Tooltip("How fast the speed of a push (above the walking speed) runs out")]
+    [SerializeField] private float m_PushedDeceleration = 10f;
     [SerializeField] private float m_RotationSpeed = 720f;
 
     private float m_Speed;
@@ -16,6 +16,7 @@ public class MoveController : MonoBehaviour
     private float m_IceMultiplier = 1f;
     private float m_ChargeMultiplier = 1f;
     private float m_MoveMultiplier = 1f;
+    private bool m_IsPushed;
 
     private Rigidbody m_Rigidbody;
 
@@ -54,7 +55,17 @@ public class MoveController : MonoBehaviour
         Vector3 planar = new Vector3(velocity.x, 0f, velocity.z);
         Vector3 targetVelocity = hasInput ? Vector3.ClampMagnitude(direction, 1f) * maxSpeed : Vector3.zero;
 
-        float rate = planar.sqrMagnitude > (maxSpeed * maxSpeed) + MIN_DIRECTION ? m_PushedDeceleration : m_Acceleration;
+        //A push slides out slowly, the walk only takes over once it is spent
+        if (planar.sqrMagnitude > (maxSpeed * maxSpeed) + MIN_DIRECTION)
+        {
+            m_IsPushed = true;
+        }
+        else if (m_IsPushed && (planar - targetVelocity).sqrMagnitude <= MIN_DIRECTION)
+        {
+            m_IsPushed = false;
+        }
+
+        float rate = m_IsPushed ? m_PushedDeceleration : m_Acceleration;
         planar = MoveTowards(planar, targetVelocity, rate * m_DragMultiplier * Time.fixedDeltaTime);
 
         m_Rigidbody.velocity = new Vector3(planar.x, velocity.y, planar.z);
@@ -76,6 +87,7 @@ public class MoveController : MonoBehaviour
 
         Vector3 velocity = m_Rigidbody.velocity;
         m_Rigidbody.velocity = new Vector3(0f, velocity.y, 0f);
+        m_IsPushed = false;
     }
 
     public void SetSpeedMultiplier(float i_Multiplier)

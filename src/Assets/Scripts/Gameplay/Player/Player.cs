@@ -621,7 +621,7 @@ namespace JALVIBEX
             dash.Setup(PlayerID, m_ColorScheme, m_Control);
             dash.m_OnDash += OnDash;
 
-            MenuPlayerInfo pInfo = PlayerManager.GetMenuInfoByID(m_PlayerID);
+            MenuPlayerInfo pInfo = PlayerManager.GetMenuInfoByID(m_PlayerID, true, true);
 
             AssetBundle aB = null;
 

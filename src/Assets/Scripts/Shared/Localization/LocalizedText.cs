@@ -17,6 +17,11 @@ public class LocalizedText : MonoBehaviour
         }
     }
 
+    public void Localize()
+    {
+        Localize(m_LocID);
+    }
+
     public void Localize(LocID i_LocID)
     {
         Localize(i_LocID.ToString());

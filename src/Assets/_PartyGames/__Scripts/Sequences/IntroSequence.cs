@@ -79,6 +79,10 @@ public class IntroSequence : MonoBehaviour
 
         if (m_IsSkipped)
         {
+            //The HUD starts while the mode's data is still loaded: the game's start unloads it
+            ShowHUD();
+            yield return null;
+
             EndTutorial();
             Finish();
             yield break;
@@ -227,6 +231,8 @@ public class IntroSequence : MonoBehaviour
 
     private IEnumerator Countdown()
     {
+        ShowHUD();
+
         if (!m_IsSkipped && m_Window != null)
         {
             m_Window.ShowCountdown(true);
@@ -249,6 +255,14 @@ public class IntroSequence : MonoBehaviour
         }
 
         Finish();
+    }
+
+    private static void ShowHUD()
+    {
+        if (Singleton<WindowManager>.Instance.GetWindow(WindowID.HUDWindow) == null)
+        {
+            Singleton<WindowManager>.Instance.AddWindow(WindowID.HUDWindow, -1);
+        }
     }
 
     private static SoundID GetCountdownSound(int i_Number)
@@ -277,7 +291,7 @@ public class IntroSequence : MonoBehaviour
             m_Window = null;
         }
 
-        Singleton<WindowManager>.Instance.AddWindow(WindowID.HUDWindow, -1);
+        ShowHUD();
 
         if (m_OnIntroDone != null)
         {

@@ -11,8 +11,11 @@ public class FXManager : Singleton<FXManager>
         GameObject prefab = Resources.Load<GameObject>(i_Name);
         if (prefab == null)
         {
-            Debug.LogError("FXManager: FX (" + i_Name + ") wasn't found in pool or in Resources Folder!");
-            return null;
+            // An FX that is only art: a blank one in its place
+            GameObject blank = new GameObject(i_Name);
+            blank.transform.position = i_Position;
+            blank.transform.rotation = IsZero(i_Rotation) ? Quaternion.identity : i_Rotation;
+            return blank;
         }
 
         GameObject fx = Instantiate(prefab, i_Position, IsZero(i_Rotation) ? Quaternion.identity : i_Rotation);

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 namespace JALVIBEX
 {
     // States by id, each with its own enter, update, fixed update and exit callbacks.
-    // ChangeState switches right away: exit of the current state (NextState is already set), then enter of the new one.
+    // ChangeState switches right away: exit of the current state (NextState is already set), then enter of the new one;
+    // a change to the current state changes nothing.
     public class StateMachine
     {
         public const int NO_STATE = -1;
@@ -66,6 +67,10 @@ namespace JALVIBEX
 
         public void ChangeState(int i_ID)
         {
+            // Already there: the state goes on as it is
+            if (i_ID == m_CurrentState)
+                return;
+
             m_NextState = i_ID;
 
             State current;

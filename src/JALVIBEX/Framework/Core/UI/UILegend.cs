@@ -22,5 +22,13 @@ public class UILegend : MonoBehaviour
         bool isKeyboard = i_ControllerID >= 0 && InputHelper.IsKeyboard(i_ControllerID);
         m_KeyboardIcons.SetActive(isKeyboard);
         m_GamepadIcons.SetActive(!isKeyboard);
+
+        // The labels in the current language.
+        if (LocalizationManager.IsInitialized)
+        {
+            LocalizedText[] texts = GetComponentsInChildren<LocalizedText>(true);
+            for (int i = 0; i < texts.Length; i++)
+                texts[i].Localize();
+        }
     }
 }

@@ -68,7 +68,8 @@ public class WindowManager : Singleton<WindowManager>
         WindowInfo info = new WindowInfo();
         info.m_ID = i_ID;
         info.m_Order = i_Order;
-        info.m_DeactivateOthers = i_DeactivateOthers;
+        // The topmost layer holds overlays (saving...) that leave the windows under them as they are
+        info.m_DeactivateOthers = i_DeactivateOthers && i_Order != int.MaxValue;
         info.m_Window = windowGO.GetComponent<BaseWindow>();
         info.m_Window.SetupText(i_ID);
         if (windowGO.GetComponent<Animator>() != null)
@@ -113,9 +114,10 @@ public class WindowManager : Singleton<WindowManager>
         window.Close();
     }
 
+    // The oldest of that ID: the one closing when a popup of the same ID was just added over it
     public void RemoveWindow(WindowID i_ID, bool i_ActivateOthers = true, bool i_DestroyWindow = true)
     {
-        for (int i = m_Windows.Count - 1; i >= 0; i--)
+        for (int i = 0; i < m_Windows.Count; i++)
         {
             if (m_Windows[i].m_ID == i_ID)
             {

@@ -36,7 +36,7 @@ public class AchievementUnlockedWindow : BaseWindow
 
         LocalizationManager.Localize(m_TitleLabel, LocID.Title_AchievementCompleted);
         LocalizationManager.LocalizeCustom(m_NameLabel, info.RealDisplayName);
-        LocalizationManager.Localize(m_DescriptionLabel, info.m_Description, ((int)info.Target).ToString());
+        LocalizationManager.LocalizeCustom(m_DescriptionLabel, info.RealDescription);
         LocalizationManager.LocalizeCustom(m_CoinsLabel, "+" + info.Coins + " " + LocalizationManager.GetString(LocID.Ach_Aeolis_Coins));
 
         // Gone when the manager shows the next one
