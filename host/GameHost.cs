@@ -9,6 +9,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using Photon.Pun;
 
 // The engine's part for the game: the data and save folders, the first scene, frames at 60 per second of game time,
 // and the player's commands, one a line. The program and the tests both go through it.
@@ -21,6 +22,7 @@ public class GameHost
 
     private readonly TextWriter m_Out;
     private List<string> m_OpenWindows = new List<string>();
+    private Dictionary<string, Photon.Realtime.Room> m_ServerRooms = new Dictionary<string, Photon.Realtime.Room>();
 
     public bool HasQuit { get; private set; }
 
@@ -97,6 +99,10 @@ public class GameHost
                     break;
                 case "focus":
                     Engine.SetFocus(words.Length < 2 || words[1] != "lost");
+                    Step();
+                    break;
+                case "server":
+                    Server(words);
                     Step();
                     break;
                 case "quit":
@@ -178,6 +184,117 @@ public class GameHost
         if (i_Type.IsEnum)
             return Enum.Parse(i_Type, i_Value);
         return System.Convert.ChangeType(i_Value, i_Type, CultureInfo.InvariantCulture);
+    }
+
+    // Another client of the in-process server, as OnlineManager acts on its side:
+    // server room NAME [PASSWORD] | server join [NAME] | server ready | server leave | server master | server drop
+    private void Server(string[] i_Words)
+    {
+        Photon.Realtime.Room room = PhotonNetwork.CurrentRoom;
+        if (i_Words.Length > 2 && i_Words[1] == "join")
+            m_ServerRooms.TryGetValue(i_Words[2], out room);
+        Photon.Realtime.Player[] others = room == null ? new Photon.Realtime.Player[0] : room.Players.Values.Where(p => !p.IsLocal).OrderBy(p => p.ActorNumber).ToArray();
+        switch (i_Words[1])
+        {
+            case "room":
+                string password = i_Words.Length > 3 ? i_Words[3] : "";
+                byte[] empty = Enumerable.Repeat(byte.MaxValue, 8).ToArray();
+                byte[] chars = (byte[])empty.Clone();
+                byte[] colors = (byte[])empty.Clone();
+                chars[0] = 0;
+                colors[0] = 0;
+                ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable
+                {
+                    { OnlineManager.HOST_NAME_KEY, i_Words[2] }, { OnlineManager.PASSWORD_KEY, password }, { "rt", password == "" ? "pub" : "pvt" },
+                    { OnlineManager.TOTAL_PLAYERS, 1 }, { OnlineManager.MAX_PLAYERS, (byte)7 }, { OnlineManager.STATE_KEY, (byte)4 },
+                    { OnlineManager.GAME_MODE_KEY, (byte)GameModeManager.CurrentGameMode }, { OnlineManager.GAME_RULES, (byte)SettingsManager.DisplayedGameType },
+                    { OnlineManager.TIME_KEY, SettingsManager.GameTimeOption }, { OnlineManager.STOCK_KEY, (byte)SettingsManager.TargetStock },
+                    { OnlineManager.TOURNAMENT_NB_OF_GAMES, (byte)TournamentManager.NbOfGames }, { OnlineManager.GAME_LENGTH_KEY, (byte)SettingsManager.GetGameLength },
+                    { OnlineManager.PARTICIPANTS_KEY, 6 }, { OnlineManager.PARTICIPANTS_DIFFICULTY_KEY, (byte)DifficultyManager.Instance.GetCurrentDifficulty() },
+                    { OnlineManager.CHAOS_MODE_KEY, (byte)SettingsManager.GetChaosType }, { OnlineManager.POWERUPS_KEY, SettingsManager.PowerupsEnabled },
+                    { "charid", chars }, { "colorid", colors }, { "top", (byte)0 }, { "rpid", new bool[8] }, { "conf", false },
+                    { "lockcol", empty }, { "cpup", empty }, { "cpuchar", empty }, { "cpuc", empty }
+                };
+                string[] listed = password == "" ? new[] { OnlineManager.HOST_NAME_KEY, "rt", OnlineManager.TOTAL_PLAYERS, OnlineManager.MAX_PLAYERS }
+                    : new[] { OnlineManager.HOST_NAME_KEY, OnlineManager.PASSWORD_KEY, "rt", OnlineManager.TOTAL_PLAYERS, OnlineManager.MAX_PLAYERS };
+                room = PhotonServer.OpenRoom(i_Words[2], 8, properties, RemotePlayer(0, i_Words[2]), listed);
+                if (room != null)
+                    m_ServerRooms[i_Words[2]] = room;
+                m_Out.WriteLine("server: room " + i_Words[2] + (room != null ? " opened" : " not opened"));
+                break;
+            case "join":
+                if (room == null)
+                {
+                    m_Out.WriteLine("server: no room");
+                    break;
+                }
+                List<byte> used = room.Players.Values.SelectMany(p => (byte[])p.CustomProperties["prid"] ?? new byte[0]).ToList();
+                byte id = 0;
+                while (used.Contains(id))
+                    id++;
+                Photon.Realtime.Player player = PhotonServer.AddRemotePlayer(null, room);
+                if (player == null)
+                {
+                    m_Out.WriteLine("server: room closed or full");
+                    break;
+                }
+                player.SetCustomProperties(RemotePlayer(id, "Guest " + player.ActorNumber));
+                byte[] roomChars = (byte[])((byte[])room.CustomProperties["charid"]).Clone();
+                byte[] roomColors = (byte[])((byte[])room.CustomProperties["colorid"]).Clone();
+                roomChars[id] = 0;
+                roomColors[id] = id;
+                ExitGames.Client.Photon.Hashtable set = new ExitGames.Client.Photon.Hashtable { { "charid", roomChars }, { "colorid", roomColors } };
+                if (room != PhotonNetwork.CurrentRoom)
+                {
+                    set[OnlineManager.TOTAL_PLAYERS] = used.Count + 1;
+                    set[OnlineManager.MAX_PLAYERS] = (byte)(8 - used.Count - 1);
+                }
+                room.SetCustomProperties(set);
+                m_Out.WriteLine("server: Guest " + player.ActorNumber + " joined " + room.Name);
+                break;
+            case "leave":
+                if (others.Length > 0)
+                {
+                    PhotonServer.RemoveRemotePlayer(others[others.Length - 1]);
+                    m_Out.WriteLine("server: " + others[others.Length - 1].CustomProperties["nameid"] + " left");
+                }
+                break;
+            case "ready":
+                // The other clients take their player joins and are ready, and have loaded what this client has loaded
+                foreach (PlayerJoin_Online join in UnityEngine.Object.FindObjectsOfType<PlayerJoin_Online>())
+                {
+                    Photon.Realtime.Player owner = others.FirstOrDefault(p => ((byte[])p.CustomProperties["prid"]).Contains((byte)join.PlayerID));
+                    if (owner == null)
+                        continue;
+                    join.photonView.TransferOwnership(owner);
+                    PhotonServer.SendViewState(join.photonView, join.CharacterID, join.ColorScheme, false, join.IsReady, join.SetID, join.AlternateColorID);
+                    PhotonServer.SendViewState(join.photonView, join.CharacterID, join.ColorScheme, false, true, join.SetID, join.AlternateColorID);
+                }
+                ExitGames.Client.Photon.Hashtable loaded = new ExitGames.Client.Photon.Hashtable();
+                foreach (string key in new[] { "esl", "gsl", "cutl", "rcount" })
+                {
+                    if (true.Equals(PhotonNetwork.LocalPlayer.CustomProperties[key]))
+                        loaded[key] = true;
+                }
+                foreach (Photon.Realtime.Player other in others)
+                    other.SetCustomProperties(loaded);
+                break;
+            case "master":
+                if (others.Length > 0)
+                    PhotonServer.SwitchMaster(others[0]);
+                break;
+            case "drop":
+                PhotonServer.DropConnection(Photon.Realtime.DisconnectCause.ClientTimeout);
+                break;
+            default:
+                m_Out.WriteLine("unknown command: server " + i_Words[1]);
+                break;
+        }
+    }
+
+    private static ExitGames.Client.Photon.Hashtable RemotePlayer(byte i_PlayerID, string i_Name)
+    {
+        return new ExitGames.Client.Photon.Hashtable { { "prid", new byte[] { i_PlayerID } }, { "ctrlid", new byte[] { 0 } }, { "teamid", new byte[] { byte.MaxValue } }, { "nameid", i_Name } };
     }
 
     private void Quit()

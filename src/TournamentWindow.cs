@@ -83,7 +83,10 @@ public class TournamentWindow : BaseNavigationWindow
 
         // The online window sets its options from the room
         if (OnlineManager.IsConnected)
+        {
+            TournamentManager.ForceSetNbOfParticipants(OnlineManager.RoomParticipants);
             return;
+        }
 
         if (TournamentManager.NbOfParticipants <= 0)
             TournamentManager.UpdateNbOfParticipants(true);

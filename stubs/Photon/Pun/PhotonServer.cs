@@ -122,6 +122,28 @@ namespace Photon.Pun
             });
         }
 
+        // The owner of a view sends what it observes, in the order its scripts write it; this client reads it on the next frame.
+        public static void SendViewState(PhotonView i_View, params object[] i_Values)
+        {
+            Enqueue(() =>
+            {
+                if (i_View == null)
+                {
+                    return;
+                }
+
+                foreach (IPunObservable observable in i_View.GetComponents<IPunObservable>())
+                {
+                    PhotonStream stream = new PhotonStream(false);
+                    foreach (object value in i_Values)
+                    {
+                        stream.SendNext(value);
+                    }
+                    observable.OnPhotonSerializeView(stream, new PhotonMessageInfo(i_View));
+                }
+            });
+        }
+
         // The connection of this client is lost.
         public static void DropConnection(DisconnectCause i_Cause)
         {

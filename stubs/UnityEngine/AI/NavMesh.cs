@@ -1,16 +1,22 @@
 // A stand-in for UnityEngine.AI.NavMesh, written from this project's callers.
 namespace UnityEngine.AI
 {
-    // The whole world is walkable: a point samples to itself and a path goes straight to its end.
+    // The ground is walkable: a point samples onto the ground under or over it, and a path goes straight to its end.
     public static class NavMesh
     {
         public const int AllAreas = -1;
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
+            // The walkable surface is the top of the ground: the point is sampled onto the ground under or over it.
             hit = new NavMeshHit();
-            hit.position = sourcePosition;
-            hit.distance = 0f;
+            RaycastHit ground;
+            if (!Physics.Raycast(sourcePosition + Vector3.up * maxDistance, Vector3.down, out ground, 2f * maxDistance, 1 << LayerMask.NameToLayer("Ground"), QueryTriggerInteraction.Ignore))
+            {
+                return false;
+            }
+            hit.position = ground.point;
+            hit.distance = Mathf.Abs(ground.point.y - sourcePosition.y);
             hit.hit = true;
             return true;
         }

@@ -210,9 +210,12 @@ namespace UnityEngine
             SendContacts(l_Colliders, l_BodyOf);
         }
 
+        /// A body that sank into a static collider from above is set back on its top; one that moved
+        /// into its side (a wall standing above the body's center) is set back out by the shorter way.
         private static void Land(Rigidbody i_Body, List<Collider> i_Own, float i_CenterBefore, List<Collider> i_Statics)
         {
             float l_Lift = 0f;
+            Vector3 l_Push = Vector3.zero;
             foreach (Collider l_Own in i_Own)
             {
                 Bounds l_Bounds = l_Own.bounds;
@@ -220,7 +223,7 @@ namespace UnityEngine
                 {
                     Bounds l_Ground = l_Static.bounds;
                     float l_Top = l_Ground.max.y;
-                    if (i_CenterBefore < l_Top || s_IgnoredPairs.Contains(PairKey(l_Own, l_Static)))
+                    if (s_IgnoredPairs.Contains(PairKey(l_Own, l_Static)))
                     {
                         continue;
                     }
@@ -228,13 +231,42 @@ namespace UnityEngine
                         && l_Bounds.min.z < l_Ground.max.z && l_Bounds.max.z > l_Ground.min.z
                         && l_Bounds.min.y < l_Top && l_Bounds.max.y > l_Ground.min.y)
                     {
-                        l_Lift = Math.Max(l_Lift, l_Top - l_Bounds.min.y);
+                        if (i_CenterBefore >= l_Top)
+                        {
+                            l_Lift = Math.Max(l_Lift, l_Top - l_Bounds.min.y);
+                        }
+                        else
+                        {
+                            SidePush(l_Bounds, l_Ground, ref l_Push);
+                        }
                     }
                 }
             }
             if (l_Lift > 0f)
             {
                 i_Body.Land(l_Lift);
+            }
+            if (l_Push != Vector3.zero)
+            {
+                i_Body.Block(l_Push);
+            }
+        }
+
+        private static void SidePush(Bounds i_Bounds, Bounds i_Wall, ref Vector3 io_Push)
+        {
+            float l_ToMinX = i_Bounds.max.x - i_Wall.min.x;
+            float l_ToMaxX = i_Wall.max.x - i_Bounds.min.x;
+            float l_ToMinZ = i_Bounds.max.z - i_Wall.min.z;
+            float l_ToMaxZ = i_Wall.max.z - i_Bounds.min.z;
+            float l_X = l_ToMinX < l_ToMaxX ? -l_ToMinX : l_ToMaxX;
+            float l_Z = l_ToMinZ < l_ToMaxZ ? -l_ToMinZ : l_ToMaxZ;
+            if (Math.Abs(l_X) <= Math.Abs(l_Z))
+            {
+                io_Push.x = Math.Abs(l_X) > Math.Abs(io_Push.x) ? l_X : io_Push.x;
+            }
+            else
+            {
+                io_Push.z = Math.Abs(l_Z) > Math.Abs(io_Push.z) ? l_Z : io_Push.z;
             }
         }
 

@@ -207,6 +207,19 @@ namespace UnityEngine
             }
         }
 
+        /// Set back out of the side of a static collider: loses its speed into it.
+        internal void Block(Vector3 i_Push)
+        {
+            transform.position += i_Push;
+            for (int i = 0; i < 3; i += 2)
+            {
+                if (i_Push[i] != 0f && m_Velocity[i] * i_Push[i] < 0f)
+                {
+                    m_Velocity[i] = 0f;
+                }
+            }
+        }
+
         private Vector3 Constrain(Vector3 i_Value, RigidbodyConstraints i_X, RigidbodyConstraints i_Y, RigidbodyConstraints i_Z)
         {
             if ((m_Constraints & i_X) != 0)

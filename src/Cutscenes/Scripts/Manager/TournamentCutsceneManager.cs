@@ -22,7 +22,7 @@ public class TournamentCutsceneManager : SceneSingleton<TournamentCutsceneManage
 
     void Start()
     {
-
+        Setup();
     }
 
     void Update()

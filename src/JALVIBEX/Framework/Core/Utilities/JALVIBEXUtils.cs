@@ -24,7 +24,7 @@ public static class JALVIBEXUtils
     public static T Random<T>(this IEnumerable<T> i_Items)
     {
         List<T> items = i_Items.ToList();
-        return items[UnityEngine.Random.Range(0, items.Count)];
+        return items.Count == 0 ? default : items[UnityEngine.Random.Range(0, items.Count)];
     }
 
     public static T RandomRemove<T>(List<T> i_Items)

@@ -44,6 +44,12 @@ public static class CharacterSelector
 		m_RosterBundle = AssetBundleManager.LoadBundle(ROSTER_BUNDLE);
 		m_Roster = m_RosterBundle.LoadAllAssets<CharacterData>();
 		Array.Sort(m_Roster, (a, b) => string.CompareOrdinal(a.name, b.name));
+
+		// The picks outlive the end of a game, which unloads the other bundles
+		if (Singleton<AssetBundleManager>.Exists())
+		{
+			Singleton<AssetBundleManager>.Instance.KeepBundleAlive(m_RosterBundle);
+		}
 	}
 
 	/// <summary>
@@ -53,6 +59,10 @@ public static class CharacterSelector
 	{
 		if (m_RosterBundle != null)
 		{
+			if (Singleton<AssetBundleManager>.Exists())
+			{
+				Singleton<AssetBundleManager>.Instance.RemoveBundleKeepAlive(m_RosterBundle);
+			}
 			m_RosterBundle.Unload(false);
 			m_RosterBundle = null;
 		}

@@ -633,7 +633,7 @@ public class SoccerLevelManager : TeamLevelManager
             }
             if (m_BallInfos.Count > 0 && ballType == m_BallInfos[m_BallInfos.Count - 1].m_BallType)
             {
-                ballType = ballType == SoccerBall.BallType.Soccer ? ballType + 1 : ballType - 1;
+                ballType = ballType == SoccerBall.BallType.BeachBall ? ballType + 1 : ballType - 1;
             }
             if (i_IsInitial && m_BallInfos.Count == 0)
             {

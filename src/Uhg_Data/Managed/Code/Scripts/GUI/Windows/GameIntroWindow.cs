@@ -240,7 +240,7 @@ public class GameIntroWindow : BaseWindow
 
 		for(int i = 0; i < infos.Length; i++)
 		{
-			AssignTeam(infos[i].m_PlayerID, PlayerManager.GetMenuInfoByID(infos[i].m_PlayerID).m_TeamID);
+			AssignTeam(infos[i].m_PlayerID, PlayerManager.GetMenuInfoByID(infos[i].m_PlayerID, true, true).m_TeamID);
 			yield return new WaitForSeconds(0.1f);
 		}
 
