@@ -21,7 +21,7 @@ public class GameHost
     private static readonly FieldInfo s_WindowsField = typeof(WindowManager).GetField("m_Windows", BindingFlags.Instance | BindingFlags.NonPublic);
 
     private readonly TextWriter m_Out;
-    private List<string> m_OpenWindows = new List<string>();
+    private List<BaseWindow> m_OpenWindows = new List<BaseWindow>();
     private Dictionary<string, Photon.Realtime.Room> m_ServerRooms = new Dictionary<string, Photon.Realtime.Room>();
 
     public bool HasQuit { get; private set; }
@@ -176,7 +176,14 @@ public class GameHost
         }
 
         object[] args = i_Arg == null ? new object[0] : new object[] { Convert(i_Arg, method.GetParameters()[0].ParameterType) };
-        method.Invoke(window, args);
+        try
+        {
+            method.Invoke(window, args);
+        }
+        catch (TargetInvocationException e)
+        {
+            m_Out.WriteLine("[Exception] " + e.InnerException.GetType().Name + ": " + e.InnerException.Message + " at " + e.InnerException.StackTrace?.Split('\n')[0].Trim());
+        }
     }
 
     private static object Convert(string i_Value, Type i_Type)
@@ -305,11 +312,11 @@ public class GameHost
 
     private void WatchWindows()
     {
-        List<string> open = OpenWindows().Select(w => w.name).ToList();
-        foreach (string name in m_OpenWindows.Except(open))
-            m_Out.WriteLine("window closed: " + name);
-        foreach (string name in open.Except(m_OpenWindows))
-            m_Out.WriteLine("window opened: " + name);
+        List<BaseWindow> open = OpenWindows();
+        foreach (BaseWindow window in m_OpenWindows.Where(w => !open.Contains(w)))
+            m_Out.WriteLine("window closed: " + window.name);
+        foreach (BaseWindow window in open.Where(w => !m_OpenWindows.Contains(w)))
+            m_Out.WriteLine("window opened: " + window.name);
         m_OpenWindows = open;
     }
 
