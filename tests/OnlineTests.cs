@@ -30,7 +30,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APrivateRoomIsCreatedAndItsTournamentStartsWithAnotherPlayer()
+        public void APrivateRoomIsCreatedAndItsTournamentIsPlayedWithAnotherPlayerAndBots()
         {
             using (HostRun run = new HostRun())
             {
@@ -62,6 +62,16 @@ namespace Game.Tests
                 string start = run.Do("press 0 Action", "release 0 Action", "wait 1", "press 0 Action", "release 0 Action", "wait 1",
                     "server ready", "wait 3", "click SelectSidesConfirmationPopup OnClickYes", "wait 5");
                 Assert.Contains("scene loaded: Empty", start);
+
+                // The other client keeps up with this one through the games, to the tournament's results and back to the room
+                string tournament = "";
+                for (int i = 0; i < 200 && !tournament.Contains("window opened: TournamentOnlineWindow"); i++)
+                    tournament += run.Do("server ready", "wait 5");
+                Assert.Equal(3, tournament.Split('\n').Count(l => l == "window opened: EndGameStatsWindow"));
+                Assert.Contains("scene loaded: TournamentWinCutscene", tournament);
+                Assert.Contains("window opened: TournamentResultWindow", tournament);
+                Assert.Contains("window opened: TournamentOnlineWindow", tournament);
+                Assert.Contains("text: 2 Players + 4 CPU", run.Do("look"));
                 Assert.DoesNotContain("[Exception]", run.Transcript);
             }
         }

@@ -17,6 +17,7 @@ namespace UnityEngine
         private static readonly Assembly s_EngineAssembly = typeof(Object).Assembly;
         private static readonly Dictionary<Type, FieldInfo[]> s_SerializedFields = new Dictionary<Type, FieldInfo[]>();
         private static readonly Dictionary<Type, FieldInfo[]> s_CopiedFields = new Dictionary<Type, FieldInfo[]>();
+        private static readonly Dictionary<Type, bool> s_HoldsObjects = new Dictionary<Type, bool>();
         private static readonly Dictionary<Type, Type> s_Concrete = new Dictionary<Type, Type>();
 
         private static bool IsEngineBase(Type i_Type)
@@ -66,6 +67,17 @@ namespace UnityEngine
                 s_SerializedFields[i_Type] = fields;
             }
             return fields;
+        }
+
+        private static bool HoldsObjects(Type i_Type)
+        {
+            bool holds;
+            if (!s_HoldsObjects.TryGetValue(i_Type, out holds))
+            {
+                holds = Array.Exists(CopiedFields(i_Type), field => typeof(Object).IsAssignableFrom(field.FieldType));
+                s_HoldsObjects[i_Type] = holds;
+            }
+            return holds;
         }
 
         // The fields a copy carries: the serialized ones, and every field of the engine's own types,
@@ -363,6 +375,13 @@ namespace UnityEngine
                 return i_Map.TryGetValue(asObject, out mapped) ? mapped : asObject;
             }
             Type type = i_Value.GetType();
+            if (type.IsValueType && !type.IsPrimitive && !type.IsEnum && i_Depth <= k_MaxDepth && HoldsObjects(type))
+            {
+                // A struct holding references (a selectable's navigation): its references point at the copies too
+                object boxed = i_Value;
+                CopyFields(i_Value, boxed, i_Map, i_Depth + 1);
+                return boxed;
+            }
             if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type.IsValueType || i_Value is Delegate || i_Value is Type || i_Depth > k_MaxDepth)
             {
                 return i_Value;

@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using JALVIBEX.Ranking;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class TournamentTests
+    {
+        private static string[] Axis(int i_Controller, string i_Axis, int i_Value)
+        {
+            return new[] { "axis " + i_Controller + " " + i_Axis + " " + i_Value, "axis " + i_Controller + " " + i_Axis + " 0", "wait 0.3" };
+        }
+
+        private static string[] Press(int i_Controller, string i_Action, float i_Wait)
+        {
+            return new[] { "press " + i_Controller + " " + i_Action, "release " + i_Controller + " " + i_Action, "wait " + i_Wait.ToString(CultureInfo.InvariantCulture) };
+        }
+
+        private static List<string> Texts(string i_Look, string i_Window)
+        {
+            List<string> texts = new List<string>();
+            bool inWindow = false;
+            foreach (string line in i_Look.Split('\n').Select(l => l.TrimEnd('\r')))
+            {
+                if (line.StartsWith("window "))
+                    inWindow = line == "window " + i_Window || line == "window " + i_Window + " (inactive)";
+                else if (inWindow && line.StartsWith("  text: "))
+                    texts.Add(line.Substring("  text: ".Length));
+            }
+            return texts;
+        }
+
+        private static List<int> Numbers(IEnumerable<string> i_Texts)
+        {
+            return i_Texts.Where(t => !t.StartsWith("+") && int.TryParse(t, out _)).Select(int.Parse).ToList();
+        }
+
+        // The points of each place, equal scores sharing the best of their places
+        private static readonly int[] SOLO_POINTS = { 10, 7, 5, 4 };
+
+        [Fact]
+        public void OneControllerAndThreeBotsPlayATournamentToItsWinnerAndBackToTheMenu()
+        {
+            using (HostRun run = new HostRun())
+            {
+                string window = run.Do(new[] { "wait 10" }.Concat(Press(0, "Action", 3)).Concat(Press(0, "Action", 0))
+                    .Concat(new[] { "click MainMenuWindow PlayLocal", "wait 1", "click MainMenuWindow Tournament", "wait 3" })
+                    .Concat(Press(0, "Action", 0.5f)).Concat(Press(0, "Action", 2))
+                    .Concat(new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 3" })
+                    .Concat(Axis(0, "AxisX", -1)).Concat(new[] { "look" }).ToArray());
+                Assert.Contains("window opened: TournamentWindow", window);
+                List<string> options = Texts(window, "TournamentWindow");
+                Assert.Contains("1 Player + 3 CPU", options);
+                Assert.Equal("3", options[options.IndexOf("NUMBER OF GAMES") + 1]);
+
+                // Chaos mode off in the advanced settings, for all the games
+                string chaos = run.Do(Press(0, "Action", 1).Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisY", -1))
+                    .Concat(Press(0, "Action", 1)).Concat(Axis(0, "AxisX", 1)).Concat(new[] { "look" }).ToArray());
+                options = Texts(chaos, "TournamentWindow");
+                Assert.Equal("OFF", options[options.IndexOf("CHAOS MODE") + 1]);
+
+                List<string> scenes = new List<string>();
+                List<int> totals = new List<int> { 0, 0, 0, 0 };
+                string played = run.Do(Press(0, "Action", 1).Concat(Axis(0, "AxisY", -1)).Concat(Press(0, "Action", 0)).ToArray());
+                for (int game = 0; game < 3; game++)
+                {
+                    played += run.Do("wait 150", "look");
+                    bool teams = played.Contains("window opened: ResultWindow_Teams");
+                    List<string> result = Texts(played, teams ? "ResultWindow_Teams" : "ResultWindow");
+                    scenes.AddRange(played.Split('\n').Where(l => l.StartsWith("scene loaded: ")));
+
+                    // Through the results, any reward shown over them and the stats, to the progress (or, after the last game, the cutscene)
+                    string awaited = game == 2 ? "scene loaded: TournamentWinCutscene" : "window opened: TournamentProgressWindow";
+                    string progress = "";
+                    for (int i = 0; i < 10 && !progress.Contains(awaited); i++)
+                        progress += run.Do(Press(0, "Action", 2));
+                    if (game == 2)
+                    {
+                        played = progress;
+                        break;
+                    }
+                    progress += run.Do("look");
+                    Assert.Contains("window opened: TournamentProgressWindow", progress);
+                    List<string> panels = Texts(progress, "TournamentProgressWindow");
+                    List<int> before = Numbers(panels);
+                    List<int> gains = panels.Where(t => t.StartsWith("+")).Select(t => int.Parse(t.Substring(1))).ToList();
+                    int p1 = panels.IndexOf("P1") / 3;
+                    Assert.Equal(totals, before);
+
+                    List<int> expected;
+                    int p1Gains;
+                    if (teams)
+                    {
+                        // The winners get 8, the losers 3, everyone 8 in a draw
+                        bool draw = !result.Contains("WIN");
+                        bool p1Won = result.IndexOf("P1") < result.IndexOf("Red Team") == result.IndexOf("WIN") < result.IndexOf("Red Team");
+                        expected = draw ? new List<int> { 8, 8, 8, 8 } : new List<int> { 3, 3, 8, 8 };
+                        p1Gains = draw || p1Won ? 8 : 3;
+                    }
+                    else
+                    {
+                        List<int> scores = Numbers(result);
+                        int[] places = RankingOrder.GetRanking(scores.ToArray());
+                        expected = places.Select(place => SOLO_POINTS[place]).OrderBy(g => g).ToList();
+                        int p1Score = Numbers(result.Take(result.IndexOf("P1"))).Last();
+                        p1Gains = SOLO_POINTS[places[scores.IndexOf(p1Score)]];
+                    }
+                    Assert.Equal(expected, gains.OrderBy(g => g));
+                    Assert.Equal(p1Gains, gains[p1]);
+
+                    // The meters fill with the gains (and the bonus of each team's most valuable player)
+                    List<int> after = Numbers(Texts(run.Do("wait 10", "look"), "TournamentProgressWindow"));
+                    for (int i = 0; i < 4; i++)
+                        Assert.Contains(after[i] - before[i] - gains[i], teams ? new[] { 0, 3 } : new[] { 0 });
+                    totals = after;
+                    played = run.Do(Press(0, "Action", 8));
+                }
+
+                // Each game is another mode than the one before, and the last one is free for all
+                Assert.Equal(3, scenes.Count);
+                for (int i = 1; i < scenes.Count; i++)
+                    Assert.NotEqual(scenes[i - 1], scenes[i]);
+                Assert.Contains(scenes[2].Substring("scene loaded: ".Length), new[] { "Island01", "SnowballFight", "Collector" });
+
+                string final = run.Do("wait 17", "look");
+                Assert.Contains("scene loaded: TournamentWinCutscene", played);
+                Assert.Contains("window opened: TournamentWinnerCSOverlay", played + final);
+                Assert.Contains("window opened: TournamentResultWindow", final);
+                List<string> standings = Texts(final, "TournamentResultWindow");
+                List<int> finalTotals = Numbers(standings);
+                Assert.Equal(4, finalTotals.Count);
+                Assert.Equal(finalTotals.OrderByDescending(t => t), finalTotals);
+                Assert.True(finalTotals.Sum() > totals.Sum());
+
+                string back = run.Do(Press(0, "Action", 3).Concat(Press(0, "Action", 6)).ToArray());
+                Assert.Contains("window opened: CurrencyObtainedPopup", back);
+                Assert.Contains("scene loaded: MainMenu", back);
+                Assert.Contains("window opened: MainMenuWindow", back);
+                Assert.DoesNotContain("[Exception]", run.Transcript);
+            }
+        }
+
+        // One free-for-all game: its scores, by player ID
+        private static void PlayGame(params int[] i_Scores)
+        {
+            GameObject go = new GameObject("ScoreManager");
+            try
+            {
+                ScoreManager score = go.AddComponent<ScoreManager>();
+                for (int i = 0; i < i_Scores.Length; i++)
+                    score.AddScore(i, i_Scores[i]);
+                TournamentManager.ProcessScores();
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(go);
+            }
+        }
+
+        private static int[] Gains()
+        {
+            return Enumerable.Range(0, 4).Select(id => TournamentManager.GetParticipantGains(id)).ToArray();
+        }
+
+        [Fact]
+        public void EachGameGivesThePointsOfItsRankingAndEqualTotalsShareTheFirstPlace()
+        {
+            GameObject go = new GameObject("GameModeManager");
+            try
+            {
+                go.AddComponent<GameModeManager>();
+                PlayerManager.ResetAllPlayers();
+                PlayerManager.AddPlayerReady(0, 0);
+                for (int i = 1; i < 4; i++)
+                    PlayerManager.MenuCPUInfos.Add(new MenuPlayerInfo(i, -1, default, false));
+                TournamentManager.SetGameModes(GameMode.Collector, GameMode.PerfectStorm);
+
+                // 1st 10, 2nd 7, 3rd 5, 4th 4; equal scores share a place and its points
+                PlayGame(5, 9, 5, 1);
+                Assert.Equal(new[] { 7, 10, 7, 4 }, Gains());
+
+                PlayGame(8, 3, 3, 0);
+                Assert.Equal(new[] { 10, 7, 7, 4 }, Gains());
+
+                TournamentManager.ParticipantInfo[] sorted = TournamentManager.SortedParticipantInfos;
+                int[] totals = sorted.Select(info => info.m_TotalPoints).ToArray();
+                Assert.Equal(new[] { 17, 17, 14, 8 }, totals);
+                Assert.Equal(new[] { 0, 1 }, sorted.Take(2).Select(info => info.m_PlayerID).OrderBy(id => id));
+                Assert.Equal(new[] { 0, 0, 2, 3 }, RankingOrder.GetRanking(totals));
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(go);
+                PlayerManager.ResetAllPlayers();
+            }
+        }
+
+    }
+}
