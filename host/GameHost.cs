@@ -31,9 +31,12 @@ public class GameHost
         m_Out = i_Out;
     }
 
-    public void Boot(string i_SavePath = null)
+    // A seed makes the run repeat itself: the game's random draws come out the same each time.
+    public void Boot(string i_SavePath = null, int? i_Seed = null)
     {
         Engine.Reset();
+        if (i_Seed.HasValue)
+            UnityEngine.Random.InitState(i_Seed.Value);
         Engine.DataPath = AppContext.BaseDirectory;
         Engine.SavePath = i_SavePath ?? Path.Combine(AppContext.BaseDirectory, "save");
         SceneManager.sceneLoaded += OnSceneLoaded;
@@ -283,8 +286,8 @@ public class GameHost
                     if (true.Equals(PhotonNetwork.LocalPlayer.CustomProperties[key]))
                         loaded[key] = true;
                 }
-                foreach (Photon.Realtime.Player other in others)
-                    other.SetCustomProperties(loaded);
+                for (int i = 0; i < others.Length && loaded.Count > 0; i++)
+                    others[i].SetCustomProperties(loaded);
                 break;
             case "master":
                 if (others.Length > 0)

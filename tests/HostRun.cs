@@ -26,6 +26,9 @@ namespace Game.Tests
             }
         }
 
+        // Runs are seeded, so that a test plays the same match each time.
+        private const int SEED = 1;
+
         private readonly RunContext m_Context = new RunContext();
         private readonly object m_Host;
         private readonly MethodInfo m_Execute;
@@ -44,7 +47,7 @@ namespace Game.Tests
             Type hostType = m_Context.LoadFromAssemblyName(new AssemblyName("Host")).GetType("GameHost");
             m_Host = Activator.CreateInstance(hostType, (TextWriter)m_Output);
             m_Execute = hostType.GetMethod("Execute");
-            hostType.GetMethod("Boot").Invoke(m_Host, new object[] { SavePath });
+            hostType.GetMethod("Boot").Invoke(m_Host, new object[] { SavePath, SEED });
         }
 
         // Runs the commands and returns what was printed since the last call.

@@ -135,12 +135,57 @@ namespace Game.Tests
                 List<int> finalTotals = Numbers(standings);
                 Assert.Equal(4, finalTotals.Count);
                 Assert.Equal(finalTotals.OrderByDescending(t => t), finalTotals);
+                Assert.Equal(finalTotals[0].ToString(), standings[2]);
                 Assert.True(finalTotals.Sum() > totals.Sum());
 
                 string back = run.Do(Press(0, "Action", 3).Concat(Press(0, "Action", 6)).ToArray());
                 Assert.Contains("window opened: CurrencyObtainedPopup", back);
                 Assert.Contains("scene loaded: MainMenu", back);
                 Assert.Contains("window opened: MainMenuWindow", back);
+                Assert.DoesNotContain("[Exception]", run.Transcript);
+            }
+        }
+
+        [Fact]
+        public void RandomRulesSwitchBetweenATimeLimitAndAPointsLimitFromGameToGame()
+        {
+            // A player who already won a game of each mode, so the points limit is unlocked
+            string save = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(save);
+            File.WriteAllText(Path.Combine(save, "Unlockables.json"), "{\"m_UnlockedGameRulesPerMode\": [1, 1, 1, 1, 1, 1, 0, 0]}");
+            using (HostRun run = new HostRun(save))
+            {
+                string window = run.Do(new[] { "wait 10" }.Concat(Press(0, "Action", 3)).Concat(Press(0, "Action", 0))
+                    .Concat(new[] { "click MainMenuWindow PlayLocal", "wait 1", "click MainMenuWindow Tournament", "wait 3" })
+                    .Concat(Press(0, "Action", 0.5f)).Concat(Press(0, "Action", 2))
+                    .Concat(new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 3" })
+                    .Concat(Axis(0, "AxisX", -1)).Concat(Press(0, "Action", 1)).Concat(Axis(0, "AxisX", 1)).Concat(Axis(0, "AxisX", 1))
+                    .Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisX", -1)).Concat(new[] { "look" }).ToArray());
+                List<string> options = Texts(window, "TournamentWindow");
+                Assert.Equal("RANDOM", options[options.IndexOf("GAME RULES") + 1]);
+                Assert.Equal("SHORT", options[options.IndexOf("GAME LENGTH") + 1]);
+
+                // Each game shows its limit where the timer stands: 1:30 for a short game on time, "First to" on points
+                List<string> limits = new List<string>();
+                string next = "";
+                run.Do(Axis(0, "AxisY", -1).Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisY", -1)).Concat(Press(0, "Action", 0)).ToArray());
+                for (int game = 0; game < 3; game++)
+                {
+                    limits.Add(Texts(run.Do("wait 12", "look"), "HUDWindow").First());
+                    string played = "";
+                    for (int i = 0; i < 60 && !played.Contains("window opened: Result"); i++)
+                        played += run.Do("wait 5");
+                    Assert.Contains("window opened: Result", played);
+                    next = "";
+                    for (int i = 0; i < 10 && !next.Contains("window opened: TournamentProgressWindow") && !next.Contains("scene loaded: TournamentWinCutscene"); i++)
+                        next += run.Do(Press(0, "Action", 2));
+                    run.Do(new[] { "wait 8" }.Concat(Press(0, "Action", 8)).ToArray());
+                }
+
+                Assert.Contains("scene loaded: TournamentWinCutscene", next);
+                Assert.All(limits, limit => Assert.True(limit.StartsWith("First to ") || limit.StartsWith("1:1") || limit.StartsWith("1:2"), limit));
+                Assert.Contains(limits, limit => limit.StartsWith("First to "));
+                Assert.Contains(limits, limit => !limit.StartsWith("First to "));
                 Assert.DoesNotContain("[Exception]", run.Transcript);
             }
         }
@@ -199,6 +244,5 @@ namespace Game.Tests
                 PlayerManager.ResetAllPlayers();
             }
         }
-
     }
 }
