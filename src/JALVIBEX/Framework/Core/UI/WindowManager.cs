@@ -84,6 +84,10 @@ public class WindowManager : Singleton<WindowManager>
         if (i_DeactivateOthers)
             UpdateActiveWindows();
 
+        // A window is told of its first activation as of any later one
+        if (info.m_Window.IsActive)
+            info.m_Window.SetActive(true);
+
         if (i_PlayForwardSound)
             WwiseManager.Play(SoundID.ui_menu_navigation_forward);
     }
