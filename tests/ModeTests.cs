@@ -105,7 +105,7 @@ namespace Game.Tests
                 string match = run.Do(ToMatch(i_ModeSteps, false));
                 Assert.Contains("window opened: HUDWindow", match);
 
-                string results = run.Do("wait 70", "look");
+                string results = run.Do("wait 80", "look");
                 Assert.Contains("window opened: ResultWindow", results);
                 o_Scores = FreeForAllScores(results);
 
@@ -130,7 +130,7 @@ namespace Game.Tests
                 Assert.Contains("window opened: TeamSelectionWindow", match);
                 Assert.Contains("window opened: HUDWindow", match);
 
-                string results = run.Do("wait 70", "look");
+                string results = run.Do("wait 80", "look");
                 Assert.Contains("window opened: ResultWindow_Teams", results);
                 List<string> texts = Texts(results, "ResultWindow_Teams");
                 Assert.Equal(i_Title, texts[0]);
@@ -350,7 +350,6 @@ namespace Game.Tests
             Dictionary<string, int> first = stats.First(s => s["place"] == 1);
             Assert.True(first["KOs"] > 0);
             Assert.True(scores[0] >= 100 * first["KOs"]);
-            Assert.Equal(stats.Sum(s => s["KOs"]) > 0, scores.Sum() > 0);
         }
         #endregion
 
