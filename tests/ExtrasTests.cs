@@ -1,26 +1,20 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class ExtrasTests
     {
         // Title screen to the main menu's Extras page; the Action press is the one that picks a button.
-        private static readonly string[] EXTRAS =
+        private static readonly string[] EXTRAS = Steps(TO_MAIN_MENU, new[]
         {
-            "wait 10", "press 0 Action", "release 0 Action", "wait 3",
             "press 0 Action", "release 0 Action", "click MainMenuWindow Extras", "wait 1",
             "press 0 Action", "release 0 Action",
-        };
-
-        private static List<string> Texts(string i_Look)
-        {
-            return i_Look.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("text: ")).Select(l => l.Substring(6)).ToList();
-        }
+        });
 
         private static string[] BackerNames(string i_Asset)
         {
@@ -52,7 +46,7 @@ namespace Game.Tests
                     .Concat(new[] { "Cheerleaders" }).Concat(BackerNames("Cheerleaders"))
                     .Concat(new[] { "Supporters" }).Concat(BackerNames("Supporters"))
                     .Concat(new[] { "Our backers" }).Concat(BackerNames("Backers")).ToArray();
-                Assert.Equal(expected, Texts(credits).Take(expected.Length).ToArray());
+                Assert.Equal(expected, Texts(credits, "CreditsWindow").Take(expected.Length).ToArray());
 
                 string tabs = run.Do("axis 0 AxisX 1", "axis 0 AxisX 0", "axis 0 AxisX 1", "axis 0 AxisX 0", "wait 1", "look");
                 Assert.Contains("selected: Tab_Backers", tabs);

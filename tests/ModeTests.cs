@@ -1,81 +1,23 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     // Each mode played to its winner by one controller and three bots, and the rules the modes rest on.
     public class ModeTests
     {
-        // Steps right from the first mode of the game selection (Perfect Storm) to each mode.
-        private const int SOCCER = 1;
-        private const int DODGEBALL = 2;
-        private const int SNOWBALL = 3;
-        private const int COLLECTOR = 4;
-        private const int HOCKEY = 5;
-        private const int PERFECT_STORM = 0;
-
         #region Helpers
-        private static string[] Press(string i_Action, float i_Wait)
-        {
-            return new[] { "press 0 " + i_Action, "release 0 " + i_Action, "wait " + i_Wait.ToString(CultureInfo.InvariantCulture) };
-        }
-
-        private static IEnumerable<string> Axis(string i_Axis, int i_Steps)
-        {
-            for (int i = 0; i < Math.Abs(i_Steps); i++)
-            {
-                yield return "axis 0 " + i_Axis + " " + Math.Sign(i_Steps);
-                yield return "axis 0 " + i_Axis + " 0";
-                yield return "wait 0.3";
-            }
-        }
-
-        // Boot to a started match of that mode: controller 0 alone at the character selection, the mode, a one minute
-        // time limit, four participants (three CPU), the CPU difficulty stepped from medium; the team modes draw the sides.
-        private static string[] ToMatch(int i_ModeSteps, bool i_IsTeamMode, int i_DifficultySteps = 0)
-        {
-            return new[] { "wait 10" }
-                .Concat(Press("Action", 3)).Concat(Press("Action", 0))
-                .Concat(new[] { "click MainMenuWindow PlayLocal", "wait 1", "click MainMenuWindow QuickGame", "wait 3" })
-                .Concat(Press("Action", 0.5f)).Concat(Press("Action", 2))
-                .Concat(new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 3" })
-                .Concat(Axis("AxisX", i_ModeSteps)).Concat(Press("Action", 1))
-                .Concat(Axis("AxisX", -2)).Concat(Axis("AxisY", -1)).Concat(Axis("AxisX", -1))
-                .Concat(Axis("AxisY", -1)).Concat(Axis("AxisX", i_DifficultySteps)).Concat(Axis("AxisY", -3))
-                .Concat(Press("Action", 2)).Concat(i_IsTeamMode ? Press("Action", 2) : new string[0])
-                .Concat(new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 12" }).ToArray();
-        }
-
-        private static List<string> Texts(string i_Look, string i_Window)
-        {
-            List<string> texts = new List<string>();
-            bool inWindow = false;
-            foreach (string line in i_Look.Split('\n').Select(l => l.TrimEnd('\r')))
-            {
-                if (line.StartsWith("window "))
-                    inWindow = line == "window " + i_Window || line == "window " + i_Window + " (inactive)";
-                else if (inWindow && line.StartsWith("  text: "))
-                    texts.Add(line.Substring("  text: ".Length));
-            }
-            return texts;
-        }
-
-        private static bool IsNumber(string i_Text)
-        {
-            return int.TryParse(i_Text, out _);
-        }
-
         // The results of a free for all: the four players' points, best first (between the names, the human's label and place;
         // the winners of a tie are shown again after them).
         private static List<int> FreeForAllScores(string i_Look)
         {
-            return Texts(i_Look, "ResultWindow").Skip(1).Where(IsNumber).Select(int.Parse).Take(4).ToList();
+            return Numbers(Texts(i_Look, "ResultWindow").Skip(1)).Take(4).ToList();
         }
 
         // The end game stats of a free for all: each player's place and stats, by the stats' names.
@@ -102,14 +44,14 @@ namespace Game.Tests
         {
             using (HostRun run = new HostRun())
             {
-                string match = run.Do(ToMatch(i_ModeSteps, false));
+                string match = run.Do(ToMatch(1, i_ModeSteps, false));
                 Assert.Contains("window opened: HUDWindow", match);
 
                 string results = run.Do("wait 80", "look");
                 Assert.Contains("window opened: ResultWindow", results);
                 o_Scores = FreeForAllScores(results);
 
-                string stats = run.Do(Press("Action", 1).Concat(Press("Action", 5)).Concat(new[] { "look" }).ToArray());
+                string stats = run.Do(Press(0, "Action", 1).Concat(Press(0, "Action", 5)).Concat(new[] { "look" }).ToArray());
                 Assert.Contains("window opened: EndGameStatsWindow", stats);
                 o_Stats = FreeForAllStats(stats);
                 o_Transcript = run.Transcript;
@@ -121,12 +63,12 @@ namespace Game.Tests
             Assert.DoesNotContain("[Exception]", o_Transcript);
         }
 
-        // A match of a team mode to its results: the team scores, and the team the results name the winner (NONE for a draw).
-        private static void PlayTeams(int i_ModeSteps, string i_Title, out int o_Blue, out int o_Red, out string o_Winner)
+        // A match of a team mode to its results, under that mode's title: the texts of the results.
+        private static List<string> PlayTeams(int i_ModeSteps, string i_Title)
         {
             using (HostRun run = new HostRun())
             {
-                string match = run.Do(ToMatch(i_ModeSteps, true));
+                string match = run.Do(ToMatch(1, i_ModeSteps, true));
                 Assert.Contains("window opened: TeamSelectionWindow", match);
                 Assert.Contains("window opened: HUDWindow", match);
 
@@ -134,20 +76,9 @@ namespace Game.Tests
                 Assert.Contains("window opened: ResultWindow_Teams", results);
                 List<string> texts = Texts(results, "ResultWindow_Teams");
                 Assert.Equal(i_Title, texts[0]);
-
-                int blue = texts.IndexOf("Blue Team");
-                int red = texts.IndexOf("Red Team");
-                o_Blue = int.Parse(texts[blue + 1]);
-                o_Red = int.Parse(texts[red + 1]);
-                o_Winner = texts[blue + 2] == "WIN" ? "Blue" : texts[red + 2] == "WIN" ? "Red" : "NONE";
                 Assert.DoesNotContain("[Exception]", run.Transcript);
+                return texts;
             }
-        }
-
-        private static void AssertTeamWinner(int i_Blue, int i_Red, string i_Winner)
-        {
-            Assert.True(i_Blue + i_Red > 0, "no team scored");
-            Assert.Equal(i_Blue > i_Red ? "Blue" : i_Red > i_Blue ? "Red" : "NONE", i_Winner);
         }
         #endregion
 
@@ -297,25 +228,11 @@ namespace Game.Tests
         #endregion
 
         #region Matches
-        [Fact]
-        public void SoccerGoalsGiveTheWin()
-        {
-            PlayTeams(SOCCER, "SPORTSBALL", out int blue, out int red, out string winner);
-            AssertTeamWinner(blue, red, winner);
-        }
-
+        // Soccer and Dodgeball are played to their winners in TeamTests and QuickGameTests.
         [Fact]
         public void HockeyGoalsGiveTheWin()
         {
-            PlayTeams(HOCKEY, "AIR HOCKEY", out int blue, out int red, out string winner);
-            AssertTeamWinner(blue, red, winner);
-        }
-
-        [Fact]
-        public void DodgeballKnockOutsGiveTheWin()
-        {
-            PlayTeams(DODGEBALL, "DODGEBALL", out int blue, out int red, out string winner);
-            AssertTeamWinner(blue, red, winner);
+            AssertTeamWinner(PlayTeams(HOCKEY, "AIR HOCKEY"));
         }
 
         [Fact]
@@ -372,7 +289,7 @@ namespace Game.Tests
         {
             using (HostRun run = new HostRun())
             {
-                Assert.Contains("window opened: HUDWindow", run.Do(ToMatch(SOCCER, true)));
+                Assert.Contains("window opened: HUDWindow", run.Do(ToMatch(1, SOCCER, true)));
                 Game game = new Game(run);
                 game.Freeze();
                 run.Do("wait 3");
@@ -414,7 +331,7 @@ namespace Game.Tests
         {
             using (HostRun run = new HostRun())
             {
-                Assert.Contains("window opened: HUDWindow", run.Do(ToMatch(PERFECT_STORM, false)));
+                Assert.Contains("window opened: HUDWindow", run.Do(ToMatch(1, PERFECT_STORM, false)));
                 Game game = new Game(run);
                 game.Freeze();
 
@@ -458,7 +375,7 @@ namespace Game.Tests
         {
             using (HostRun run = new HostRun())
             {
-                Assert.Contains("window opened: HUDWindow", run.Do(ToMatch(SNOWBALL, false)));
+                Assert.Contains("window opened: HUDWindow", run.Do(ToMatch(1, SNOWBALL, false)));
                 Game game = new Game(run);
                 game.Freeze();
 
@@ -512,7 +429,7 @@ namespace Game.Tests
         {
             using (HostRun run = new HostRun())
             {
-                Assert.Contains("window opened: HUDWindow", run.Do(ToMatch(COLLECTOR, false)));
+                Assert.Contains("window opened: HUDWindow", run.Do(ToMatch(1, COLLECTOR, false)));
                 Game game = new Game(run);
                 game.Freeze();
                 run.Do("wait 1");
@@ -547,7 +464,7 @@ namespace Game.Tests
         {
             using (HostRun run = new HostRun())
             {
-                Assert.Contains("window opened: HUDWindow", run.Do(ToMatch(PERFECT_STORM, false)));
+                Assert.Contains("window opened: HUDWindow", run.Do(ToMatch(1, PERFECT_STORM, false)));
                 Game game = new Game(run);
                 object waves = game.Static("WaveManager", "Instance");
                 int Wave() => (int)Get(waves, "m_CurrentWaveIndex");
@@ -580,7 +497,7 @@ namespace Game.Tests
             {
                 using (HostRun run = new HostRun())
                 {
-                    string match = run.Do(ToMatch(SNOWBALL, false, steps));
+                    string match = run.Do(ToMatch(1, SNOWBALL, false, steps));
                     Assert.Contains("window opened: HUDWindow", match);
                     Game game = new Game(run);
 

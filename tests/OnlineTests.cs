@@ -2,26 +2,22 @@ using System;
 using System.Collections;
 using System.Linq;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class OnlineTests
     {
-        // Title, main menu Online, the local players' screen started and confirmed: connected, in the lobby.
-        private static readonly string[] TO_LOBBY =
+        // Main menu Online, the local players' screen started and confirmed: connected, in the lobby.
+        private static readonly string[] MENU_TO_LOBBY =
         {
-            "wait 10", "press 0 Action", "release 0 Action", "wait 3",
             "press 0 Action", "release 0 Action", "click MainMenuWindow PlayOnline", "wait 3",
             "press 0 Start", "release 0 Start", "wait 2", "click SelectSidesConfirmationPopup OnClickYes", "wait 3"
         };
+        private static readonly string[] TO_LOBBY = Steps(TO_MAIN_MENU, MENU_TO_LOBBY);
 
         // Five presses of the selected key of the password keypad.
         private static readonly string[] TYPE_11111 = Enumerable.Repeat(new[] { "press 0 Action", "release 0 Action" }, 5).SelectMany(p => p).ToArray();
-
-        private static string[] Then(string[] i_First, params string[] i_Next)
-        {
-            return i_First.Concat(i_Next).ToArray();
-        }
 
         private static IDictionary RoomProperties(HostRun i_Run)
         {
@@ -37,8 +33,8 @@ namespace Game.Tests
                 string lobby = run.Do(TO_LOBBY);
                 Assert.Contains("window opened: OnlineJoinWindow", lobby);
 
-                string password = run.Do(Then(new[] { "click OnlineJoinWindow GoToCreateRoomSettings", "wait 1", "click OnlineJoinWindow CreateRoom true", "wait 2" },
-                    Then(TYPE_11111, "wait 0.5", "look")));
+                string password = run.Do(Steps(new[] { "click OnlineJoinWindow GoToCreateRoomSettings", "wait 1", "click OnlineJoinWindow CreateRoom true", "wait 2" },
+                    TYPE_11111, new[] { "wait 0.5", "look" }));
                 Assert.Contains("text: Create a password", password);
                 Assert.Contains("text: 11111", password);
 
@@ -87,15 +83,15 @@ namespace Game.Tests
                 Assert.Contains("text: 1/8", list);
 
                 // 1111 then the key right of it: 11112
-                string wrong = run.Do(Then(new[] { "press 0 Action", "release 0 Action", "wait 2" },
-                    Then(TYPE_11111.Take(8).ToArray(), "axis 0 AxisX 1", "axis 0 AxisX 0", "press 0 Action", "release 0 Action", "wait 0.5", "look",
-                    "press 0 Action", "release 0 Action", "wait 3", "look")));
+                string wrong = run.Do(Steps(new[] { "press 0 Action", "release 0 Action", "wait 2" },
+                    TYPE_11111.Take(8), new[] { "axis 0 AxisX 1", "axis 0 AxisX 0", "press 0 Action", "release 0 Action", "wait 0.5", "look",
+                    "press 0 Action", "release 0 Action", "wait 3", "look" }));
                 Assert.Contains("text: 11112", wrong);
                 Assert.Contains("text: Incorrect password", wrong);
                 Assert.DoesNotContain("TournamentOnlineWindow", wrong);
 
-                string right = run.Do(Then(new[] { "press 0 Action", "release 0 Action", "wait 2", "press 0 Action", "release 0 Action", "wait 2" },
-                    Then(TYPE_11111, "wait 0.5", "press 0 Action", "release 0 Action", "wait 4", "look")));
+                string right = run.Do(Steps(new[] { "press 0 Action", "release 0 Action", "wait 2", "press 0 Action", "release 0 Action", "wait 2" },
+                    TYPE_11111, new[] { "wait 0.5", "press 0 Action", "release 0 Action", "wait 4", "look" }));
                 Assert.Contains("window opened: TournamentOnlineWindow", right);
                 Assert.Contains("text: Alice is the host", right);
                 Assert.Contains("text: 2 Players + 4 CPU", right);
@@ -166,9 +162,7 @@ namespace Game.Tests
                 Assert.Contains("window opened: OnlineJoinWindow", leave);
                 Assert.Contains("window opened: MainMenuWindow", leave);
 
-                run.Do("press 0 Action", "release 0 Action", "click MainMenuWindow PlayOnline", "wait 3",
-                    "press 0 Start", "release 0 Start", "wait 2", "click SelectSidesConfirmationPopup OnClickYes", "wait 3",
-                    "click OnlineJoinWindow GoToCreateRoomSettings", "wait 1", "click OnlineJoinWindow CreateRoom false", "wait 4");
+                run.Do(Steps(MENU_TO_LOBBY, new[] { "click OnlineJoinWindow GoToCreateRoomSettings", "wait 1", "click OnlineJoinWindow CreateRoom false", "wait 4" }));
                 string lost = run.Do("server drop", "wait 3", "look");
                 Assert.Contains("window opened: MessagePopup", lost);
                 Assert.Contains("You have been disconnected", lost);

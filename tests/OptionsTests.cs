@@ -1,28 +1,24 @@
 using System;
 using System.Collections;
-using System.IO;
+using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class OptionsTests
     {
-        private static readonly string[] TO_OPTIONS =
-        {
-            "wait 10", "press 0 Action", "release 0 Action", "wait 3",
-            "click MainMenuWindow Extras", "wait 1", "click MainMenuWindow Options", "wait 3"
-        };
+        private static readonly string[] MENU_TO_OPTIONS = { "click MainMenuWindow Extras", "wait 1", "click MainMenuWindow Options", "wait 3" };
 
         [Fact]
         public void LanguageAndVolumesChosenInTheOptionsAreKeptAcrossRuns()
         {
-            string savePath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            string savePath = NewSave();
 
             using (HostRun run = new HostRun(savePath))
             {
-                string options = run.Do(TO_OPTIONS);
+                string options = run.Do(Steps(TO_MAIN_MENU, MENU_TO_OPTIONS));
                 Assert.Contains("window opened: OptionsWindow", options);
                 string defaults = run.Do("look");
                 Assert.Contains("text: SFX volume", defaults);
@@ -53,8 +49,7 @@ namespace Game.Tests
                 Assert.Equal(0.9f, Rtpc(run, "SFXVolume").Value, 3);
                 Assert.Equal(1f, Rtpc(run, "MusicVolume"));
 
-                string options = run.Do("press 0 Action", "release 0 Action", "wait 3",
-                    "click MainMenuWindow Extras", "wait 1", "click MainMenuWindow Options", "wait 3", "look");
+                string options = run.Do(Steps(TO_MAIN_MENU.Skip(1), MENU_TO_OPTIONS, new[] { "look" }));
                 Assert.Contains("text: Volume des effets", options);
                 Assert.Contains("text: 90%", options);
                 Assert.DoesNotContain("[Exception]", run.Transcript);
@@ -68,7 +63,7 @@ namespace Game.Tests
             using (HostRun run = new HostRun())
             {
                 run.Do("wait 10");
-                Type localization = GameType(run, "LocalizationManager");
+                Type localization = run.GameType("LocalizationManager");
                 FieldInfo changed = localization.GetField("m_OnLanguageChanged");
                 int raised = 0;
                 changed.SetValue(null, Delegate.Combine((Delegate)changed.GetValue(null), (Action)(() => raised++)));
@@ -99,7 +94,7 @@ namespace Game.Tests
             using (HostRun run = new HostRun())
             {
                 run.Do("wait 10");
-                Type localization = GameType(run, "LocalizationManager");
+                Type localization = run.GameType("LocalizationManager");
                 MethodInfo getString = localization.GetMethod("GetString", new[] { typeof(string), typeof(string[]) });
                 MethodInfo setLanguage = localization.GetMethod("SetLanguage");
                 setLanguage.Invoke(null, new object[] { Enum.Parse(setLanguage.GetParameters()[0].ParameterType, "French") });
@@ -119,7 +114,7 @@ namespace Game.Tests
             using (HostRun run = new HostRun())
             {
                 run.Do("wait 10");
-                Type managerType = GameType(run, "GeneralOptionsManager");
+                Type managerType = run.GameType("GeneralOptionsManager");
                 object manager = managerType.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
                 Func<string, object> get = name => managerType.GetProperty(name).GetValue(manager);
                 Action<string, object[]> call = (name, args) => managerType.GetMethod(name).Invoke(manager, args);
@@ -144,26 +139,20 @@ namespace Game.Tests
                 Assert.Equal("HIGH", get("QualityPresetText"));
                 call("UpdateQuality", new object[] { false, false });
                 Assert.Equal("MEDIUM", get("QualityPresetText"));
-                Assert.Equal(3, GameType(run, "UnityEngine.QualitySettings").GetMethod("GetQualityLevel").Invoke(null, null));
+                Assert.Equal(3, run.GameType("UnityEngine.QualitySettings").GetMethod("GetQualityLevel").Invoke(null, null));
                 for (int i = 0; i < 5; i++)
                     call("UpdateResolution", new object[] { true });
                 Assert.Equal("2560x1440", get("ResolutionText"));
-                Assert.Equal(2560, GameType(run, "UnityEngine.Screen").GetProperty("width").GetValue(null));
+                Assert.Equal(2560, run.GameType("UnityEngine.Screen").GetProperty("width").GetValue(null));
                 call("UpdateResolution", new object[] { false });
                 Assert.Equal("1920x1080", get("ResolutionText"));
             }
         }
 
-        // A type of the run's own game and stand-ins.
-        private static Type GameType(HostRun i_Run, string i_Name)
-        {
-            return i_Run.GameType(i_Name);
-        }
-
         // The value the sound engine holds for that RTPC.
         private static float? Rtpc(HostRun i_Run, string i_Name)
         {
-            return (float?)GameType(i_Run, "AkStandIn").GetMethod("GetRTPC").Invoke(null, new object[] { i_Name, null });
+            return (float?)i_Run.GameType("AkStandIn").GetMethod("GetRTPC").Invoke(null, new object[] { i_Name, null });
         }
 
         private static string[] Names(IList i_Values)

@@ -6,26 +6,17 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     // Shop, customization, achievements, unlockables and stats, kept across runs in the save folder.
     public class ProgressionTests
     {
-        private static readonly string[] TO_MAIN_MENU = { "wait 10", "press 0 Action", "release 0 Action", "wait 3", "press 0 Action", "release 0 Action", "wait 1" };
+        private static readonly string[] ACCEPT = Press(0, "Action", 1);
+        // At the main menu, a button pressed there first.
+        private static readonly string[] TO_MENU = Steps(TO_MAIN_MENU, ACCEPT);
         private static readonly string[] TO_SHOP = { "click MainMenuWindow Extras", "wait 1", "click MainMenuWindow Shop", "wait 3" };
-        private static readonly string[] ACCEPT = { "press 0 Action", "release 0 Action", "wait 1" };
-
-        // Controllers 0 and 1 join and ready up, Dodgeball for 1:00 with two CPU, sides drawn (one human on each), up to the level.
-        private static readonly string[] TO_MATCH = Steps(TO_MAIN_MENU, new[]
-        {
-            "click MainMenuWindow PlayLocal", "wait 1", "click MainMenuWindow QuickGame", "wait 3",
-            "press 1 Action", "release 1 Action", "wait 0.5", "press 0 Action", "release 0 Action", "wait 0.5", "press 0 Action", "release 0 Action",
-            "press 1 Action", "release 1 Action", "wait 0.5", "press 1 Action", "release 1 Action", "wait 2",
-            "click SelectSidesConfirmationPopup OnClickYes", "wait 3",
-        }, Axis("AxisX", 1), Axis("AxisX", 1), ACCEPT, Axis("AxisX", -1), Axis("AxisX", -1), Axis("AxisY", -1), Axis("AxisX", -1),
-            Axis("AxisY", -1), Axis("AxisY", -1), Axis("AxisY", -1), Axis("AxisY", -1),
-            new[] { "press 0 Action", "release 0 Action", "wait 2", "press 0 Action", "release 0 Action", "wait 2", "click SelectSidesConfirmationPopup OnClickYes", "wait 12" });
 
         // One human on each side: any game but a draw is won by one of them; after a draw, a rematch.
         private static string WinAQuickGame(HostRun i_Run)
@@ -37,23 +28,6 @@ namespace Game.Tests
                 match = i_Run.Do(Steps(ACCEPT, new[] { "wait 4" }, ACCEPT, new[] { "wait 2", "click ContinuePopup Rematch", "wait 82", "look" }));
             }
             return match;
-        }
-
-        private static string[] Axis(string i_Axis, int i_Value)
-        {
-            return new[] { "axis 0 " + i_Axis + " " + i_Value, "wait 0.2", "axis 0 " + i_Axis + " 0", "wait 0.3" };
-        }
-
-        private static string[] Steps(params string[][] i_Parts)
-        {
-            return i_Parts.SelectMany(p => p).ToArray();
-        }
-
-        private static string NewSave()
-        {
-            string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            return path;
         }
 
         private static void SeedCoins(string i_Save, int i_Coins, params JsonObject[] i_Achievements)
@@ -90,14 +64,14 @@ namespace Game.Tests
 
             using (HostRun run = new HostRun(save))
             {
-                run.Do(TO_MAIN_MENU);
+                run.Do(TO_MENU);
                 string shop = run.Do(Steps(TO_SHOP, new[] { "look" }));
                 Assert.Contains("window opened: AchievementsRewardsShopWindow", shop);
                 Assert.Contains("text: 0500", shop);
                 Assert.Contains("text: 2/11", shop);
 
                 // Accessories, then the Winter hat next to the free Backer cap
-                string bought = run.Do(Steps(Axis("AxisY", -1), Axis("AxisX", 1), ACCEPT, new[] { "look" }));
+                string bought = run.Do(Steps(Axis(0, "AxisY", -1), Axis(0, "AxisX", 1), ACCEPT, new[] { "look" }));
                 Assert.Contains("text: 0200", bought);
                 Assert.Contains("text: 3/11", bought);
                 Assert.DoesNotContain("[Exception]", run.Transcript);
@@ -108,14 +82,14 @@ namespace Game.Tests
 
             using (HostRun run = new HostRun(save))
             {
-                run.Do(TO_MAIN_MENU);
+                run.Do(TO_MENU);
                 string shop = run.Do(Steps(TO_SHOP, new[] { "look" }));
                 Assert.Contains("text: 0200", shop);
                 Assert.Contains("text: 3/11", shop);
 
                 // In character selection the set is there after no accessory, the colour and the free set
                 run.Do("press 0 Cancel", "release 0 Cancel", "wait 3", "press 0 Cancel", "release 0 Cancel", "wait 1", "press 0 Action", "release 0 Action", "wait 1", "click MainMenuWindow PlayLocal", "wait 1", "click MainMenuWindow QuickGame", "wait 3");
-                string worn = run.Do(Steps(ACCEPT, Axis("AxisX", 1), Axis("AxisX", 1), Axis("AxisX", 1), new[] { "look" }));
+                string worn = run.Do(Steps(ACCEPT, Axis(0, "AxisX", 1, 3), new[] { "look" }));
                 Assert.Contains("text: Winter set", worn);
                 Assert.DoesNotContain("[Exception]", run.Transcript);
             }
@@ -129,21 +103,21 @@ namespace Game.Tests
 
             using (HostRun run = new HostRun(save))
             {
-                run.Do(TO_MAIN_MENU);
+                run.Do(TO_MENU);
                 run.Do(TO_SHOP);
 
                 // The gem colour costs 600
-                string colour = run.Do(Steps(Axis("AxisX", 1), ACCEPT, new[] { "look" }));
+                string colour = run.Do(Steps(Axis(0, "AxisX", 1), ACCEPT, new[] { "look" }));
                 Assert.Contains("Too expensive: 1", colour);
                 Assert.Contains("text: 0500", colour);
 
                 // The Backer cap is free and owned from the start
-                string owned = run.Do(Steps(Axis("AxisY", -1), ACCEPT));
+                string owned = run.Do(Steps(Axis(0, "AxisY", -1), ACCEPT));
                 Assert.Contains("already been bought: 0", owned);
 
                 // 300 then 250 with 500: the second is refused
-                run.Do(Steps(Axis("AxisX", 1), ACCEPT));
-                string second = run.Do(Steps(Axis("AxisX", 1), ACCEPT, new[] { "look" }));
+                run.Do(Steps(Axis(0, "AxisX", 1), ACCEPT));
+                string second = run.Do(Steps(Axis(0, "AxisX", 1), ACCEPT, new[] { "look" }));
                 Assert.Contains("Too expensive: WinterScarf", second);
                 Assert.Contains("text: 0200", second);
             }
@@ -161,7 +135,7 @@ namespace Game.Tests
 
             using (HostRun run = new HostRun(save))
             {
-                run.Do(TO_MAIN_MENU);
+                run.Do(TO_MENU);
                 string general = run.Do("click MainMenuWindow Extras", "wait 1", "click MainMenuWindow AchievementsSubMenu", "wait 1", "click MainMenuWindow Achievements", "wait 3", "look");
                 Assert.Contains("window opened: AchievementsWindow", general);
                 Assert.Contains("text: General achievements", general);
@@ -171,7 +145,7 @@ namespace Game.Tests
                 Assert.Contains("text: 1/50", general);
                 Assert.Contains("text: 0250", general);
 
-                string storm = run.Do(Steps(Axis("AxisX", 1), new[] { "look" }));
+                string storm = run.Do(Steps(Axis(0, "AxisX", 1), new[] { "look" }));
                 Assert.Contains("text: PERFECT STORM", storm);
                 Assert.Contains("text: Get 500 KOs in PERFECT STORM.", storm);
                 Assert.Contains("text: 40/500", storm);
@@ -194,7 +168,7 @@ namespace Game.Tests
 
             using (HostRun run = new HostRun(save))
             {
-                run.Do(TO_MAIN_MENU);
+                run.Do(TO_MENU);
                 string content = run.Do("click MainMenuWindow Extras", "wait 1", "click MainMenuWindow AchievementsSubMenu", "wait 1", "click MainMenuWindow Content", "wait 3", "look");
                 Assert.Contains("window opened: AchievementsUnlockedContentWindow", content);
                 Assert.Contains("text: Points limit unlocked for DODGEBALL!", content);
@@ -204,7 +178,8 @@ namespace Game.Tests
                 Assert.DoesNotContain("[Exception]", run.Transcript);
             }
         }
-            [Fact]
+
+        [Fact]
         public void StatsAddUpPerPlayerAndTypeAndTheBestAtAStatFollowsItsDirection()
         {
             Engine.Reset();
@@ -260,11 +235,11 @@ namespace Game.Tests
 
             using (HostRun run = new HostRun(save))
             {
-                run.Do(TO_MAIN_MENU);
+                run.Do(TO_MENU);
                 run.Do(TO_SHOP);
 
                 // The eye patch (250), left of the Backer cap, is the last item: +250 coins bring the earned coins past 10000 (+500)
-                string bought = run.Do(Steps(Axis("AxisY", -1), Axis("AxisX", -1), ACCEPT, new[] { "look" }));
+                string bought = run.Do(Steps(Axis(0, "AxisY", -1), Axis(0, "AxisX", -1), ACCEPT, new[] { "look" }));
                 Assert.Contains("Achievement Unlocked: General_BuyAllRewards", bought);
                 Assert.Contains("Achievement Unlocked: General_Earn10kCoins", bought);
                 Assert.Contains("window opened: AchievementUnlockedPopup", bought);
@@ -305,17 +280,17 @@ namespace Game.Tests
                 Assert.Contains("window opened: EndGameStatsWindow", stats);
                 Assert.Contains("text: KOs", stats);
 
-                run.Do(Steps(ACCEPT, new[] { "wait 2", "click ContinuePopup ReturnToMainMenu", "wait 6" }, TO_MAIN_MENU.Skip(4).ToArray()));
+                run.Do(Steps(ACCEPT, new[] { "wait 2", "click ContinuePopup ReturnToMainMenu", "wait 6" }, ACCEPT));
                 string shop = run.Do(Steps(TO_SHOP, new[] { "look" }));
                 Assert.Contains("text: 0500", shop);
-                string bought = run.Do(Steps(Axis("AxisY", -1), Axis("AxisX", 1), ACCEPT, new[] { "look" }));
+                string bought = run.Do(Steps(Axis(0, "AxisY", -1), Axis(0, "AxisX", 1), ACCEPT, new[] { "look" }));
                 Assert.Contains("text: 0200", bought);
                 Assert.DoesNotContain("[Exception]", run.Transcript);
             }
 
             using (HostRun run = new HostRun(save))
             {
-                run.Do(TO_MAIN_MENU);
+                run.Do(TO_MENU);
                 string achievements = run.Do("click MainMenuWindow Extras", "wait 1", "click MainMenuWindow AchievementsSubMenu", "wait 1", "click MainMenuWindow Achievements", "wait 3", "look");
                 Assert.Contains("text: Quick winner", achievements);
                 Assert.Contains("text: 2/14", achievements);

@@ -1,61 +1,13 @@
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class QuickGameTests
     {
-        private static string[] Axis(int i_Controller, string i_Axis, int i_Value, int i_Times = 1)
-        {
-            List<string> lines = new List<string>();
-            for (int i = 0; i < i_Times; i++)
-            {
-                lines.Add("axis " + i_Controller + " " + i_Axis + " " + i_Value);
-                lines.Add("axis " + i_Controller + " " + i_Axis + " 0");
-                lines.Add("wait 0.3");
-            }
-            return lines.ToArray();
-        }
-
-        private static string[] Press(int i_Controller, string i_Action, float i_Wait)
-        {
-            return new[] { "press " + i_Controller + " " + i_Action, "release " + i_Controller + " " + i_Action, "wait " + i_Wait.ToString(CultureInfo.InvariantCulture) };
-        }
-
-        // From the title screen to the quick game's character selection, controller 0 at the menu.
-        private static readonly string[] TO_CHARACTER_SELECTION = new[] { "wait 10" }
-            .Concat(Press(0, "Action", 3)).Concat(Press(0, "Action", 0))
-            .Concat(new[] { "click MainMenuWindow PlayLocal", "wait 1", "click MainMenuWindow QuickGame", "wait 3" }).ToArray();
-
-        // Controller 1 joins, both ready up, Dodgeball for 1:00 with two CPU, sides drawn, up to the level.
-        private static readonly string[] TO_MATCH = TO_CHARACTER_SELECTION
-            .Concat(Press(1, "Action", 0.5f))
-            .Concat(Press(0, "Action", 0.5f)).Concat(Press(0, "Action", 0))
-            .Concat(Press(1, "Action", 0.5f)).Concat(Press(1, "Action", 2))
-            .Concat(new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 3" })
-            .Concat(Axis(0, "AxisX", 1, 2)).Concat(Press(0, "Action", 1))
-            .Concat(Axis(0, "AxisX", -1, 2)).Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisX", -1)).Concat(Axis(0, "AxisY", -1, 4))
-            .Concat(Press(0, "Action", 2)).Concat(Press(0, "Action", 2))
-            .Concat(new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 12" }).ToArray();
-
-        private static List<string> Texts(string i_Look, string i_Window)
-        {
-            List<string> texts = new List<string>();
-            bool inWindow = false;
-            foreach (string line in i_Look.Split('\n').Select(l => l.TrimEnd('\r')))
-            {
-                if (line.StartsWith("window "))
-                    inWindow = line == "window " + i_Window || line == "window " + i_Window + " (inactive)";
-                else if (inWindow && line.StartsWith("  text: "))
-                    texts.Add(line.Substring("  text: ".Length));
-            }
-            return texts;
-        }
-
         private static string Timer(string i_Look)
         {
             return Texts(i_Look, "HUDWindow").First(t => t.Contains(":"));
@@ -79,10 +31,7 @@ namespace Game.Tests
                     .Concat(Press(1, "Action", 0.5f)).Concat(Press(1, "Action", 2)).ToArray());
                 Assert.Contains("window opened: SelectSidesConfirmationPopup", ready);
 
-                string options = run.Do(new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 3" }
-                    .Concat(Axis(0, "AxisX", 1, 2)).Concat(Press(0, "Action", 1))
-                    .Concat(Axis(0, "AxisX", -1, 2)).Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisX", -1)).Concat(Axis(0, "AxisY", -1, 4))
-                    .Concat(new[] { "look" }).ToArray());
+                string options = run.Do(Steps(new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 3" }, PickGame(DODGEBALL), new[] { "look" }));
                 List<string> chosen = Texts(options, "GameSelectionWindow");
                 Assert.Contains("DODGEBALL", chosen);
                 Assert.Contains("1:00", chosen);
@@ -99,6 +48,9 @@ namespace Game.Tests
                 string results = run.Do("wait 70", "look");
                 Assert.Contains("window closed: HUDWindow", results);
                 Assert.Contains("window opened: ResultWindow_Teams", results);
+                List<string> result = Texts(results, "ResultWindow_Teams");
+                Assert.Equal("DODGEBALL", result[0]);
+                AssertTeamWinner(result);
 
                 string stats = run.Do(Press(0, "Action", 1).Concat(Press(0, "Action", 5)).Concat(new[] { "look" }).ToArray());
                 Assert.Contains("window closed: ResultWindow_Teams", stats);
@@ -243,28 +195,6 @@ namespace Game.Tests
                 scores.AddScore(0, 2);
                 int[] ranking = scores.OrderByRanking(false);
                 Assert.Equal(ranking[0], ranking[1]);
-            }
-            finally
-            {
-                UnityEngine.Object.DestroyImmediate(go);
-            }
-        }
-
-        [Fact]
-        public void TeamsWithEqualScoresDraw()
-        {
-            GameObject go = new GameObject("TeamScores");
-            TeamScoreManager scores = go.AddComponent<TeamScoreManager>();
-            try
-            {
-                scores.AddScore(TeamID.Red, 2);
-                Assert.False(scores.IsDraw());
-                Assert.Equal(TeamID.Red, scores.WinningTeam);
-
-                scores.AddScore(TeamID.Blue, 2);
-                Assert.True(scores.IsDraw());
-                Assert.Equal(2, scores.GetTeamScore(TeamID.Blue));
-                Assert.Equal(0, scores.GetTeamScore(TeamID.NONE));
             }
             finally
             {

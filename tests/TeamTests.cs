@@ -1,58 +1,18 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class TeamTests
     {
-        private static string[] Axis(int i_Controller, string i_Axis, int i_Value, int i_Times = 1)
-        {
-            List<string> lines = new List<string>();
-            for (int i = 0; i < i_Times; i++)
-            {
-                lines.Add("axis " + i_Controller + " " + i_Axis + " " + i_Value);
-                lines.Add("axis " + i_Controller + " " + i_Axis + " 0");
-                lines.Add("wait 0.3");
-            }
-            return lines.ToArray();
-        }
-
-        private static string[] Press(int i_Controller, string i_Action, float i_Wait)
-        {
-            return new[] { "press " + i_Controller + " " + i_Action, "release " + i_Controller + " " + i_Action, "wait " + i_Wait.ToString(CultureInfo.InvariantCulture) };
-        }
-
         // Two controllers join the quick game and pick Sportsball for 1:00; i_FewerParticipants steps the participants down from 6
         // (once: two CPU, twice: none). It ends in the team selection.
         private static string[] ToTeamSelection(int i_FewerParticipants)
         {
-            return new[] { "wait 10" }
-                .Concat(Press(0, "Action", 3)).Concat(Press(0, "Action", 0))
-                .Concat(new[] { "click MainMenuWindow PlayLocal", "wait 1", "click MainMenuWindow QuickGame", "wait 3" })
-                .Concat(Press(1, "Action", 0.5f))
-                .Concat(Press(0, "Action", 0.5f)).Concat(Press(0, "Action", 0))
-                .Concat(Press(1, "Action", 0.5f)).Concat(Press(1, "Action", 2))
-                .Concat(new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 3" })
-                .Concat(Axis(0, "AxisX", 1)).Concat(Press(0, "Action", 1))
-                .Concat(Axis(0, "AxisX", -1, 2)).Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisX", -1, i_FewerParticipants)).Concat(Axis(0, "AxisY", -1, 4))
-                .Concat(Press(0, "Action", 3)).ToArray();
-        }
-
-        private static List<string> Texts(string i_Look, string i_Window)
-        {
-            List<string> texts = new List<string>();
-            bool inWindow = false;
-            foreach (string line in i_Look.Split('\n').Select(l => l.TrimEnd('\r')))
-            {
-                if (line.StartsWith("window "))
-                    inWindow = line == "window " + i_Window || line == "window " + i_Window + " (inactive)";
-                else if (inWindow && line.StartsWith("  text: "))
-                    texts.Add(line.Substring("  text: ".Length));
-            }
-            return texts;
+            return Steps(TO_CHARACTER_SELECTION, Ready(2), PickGame(SOCCER, i_FewerParticipants), Press(0, "Action", 3));
         }
 
         [Fact]
@@ -76,6 +36,8 @@ namespace Game.Tests
                 string results = run.Do("wait 70", "look");
                 Assert.Contains("window opened: ResultWindow_Teams", results);
                 List<string> table = Texts(results, "ResultWindow_Teams");
+                Assert.Equal("SPORTSBALL", table[0]);
+                AssertTeamWinner(table);
                 int red = table.IndexOf("Red Team");
                 int blueGoals = int.Parse(table[table.IndexOf("Blue Team") + 1]);
                 int redGoals = int.Parse(table[red + 1]);

@@ -1,44 +1,17 @@
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using JALVIBEX.Ranking;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class TournamentTests
     {
-        private static string[] Axis(int i_Controller, string i_Axis, int i_Value)
-        {
-            return new[] { "axis " + i_Controller + " " + i_Axis + " " + i_Value, "axis " + i_Controller + " " + i_Axis + " 0", "wait 0.3" };
-        }
-
-        private static string[] Press(int i_Controller, string i_Action, float i_Wait)
-        {
-            return new[] { "press " + i_Controller + " " + i_Action, "release " + i_Controller + " " + i_Action, "wait " + i_Wait.ToString(CultureInfo.InvariantCulture) };
-        }
-
-        private static List<string> Texts(string i_Look, string i_Window)
-        {
-            List<string> texts = new List<string>();
-            bool inWindow = false;
-            foreach (string line in i_Look.Split('\n').Select(l => l.TrimEnd('\r')))
-            {
-                if (line.StartsWith("window "))
-                    inWindow = line == "window " + i_Window || line == "window " + i_Window + " (inactive)";
-                else if (inWindow && line.StartsWith("  text: "))
-                    texts.Add(line.Substring("  text: ".Length));
-            }
-            return texts;
-        }
-
-        private static List<int> Numbers(IEnumerable<string> i_Texts)
-        {
-            return i_Texts.Where(t => !t.StartsWith("+") && int.TryParse(t, out _)).Select(int.Parse).ToList();
-        }
+        // From the start to the tournament's settings: controller 0 alone and three CPU.
+        private static readonly string[] TO_TOURNAMENT = Steps(ToLocalGame("Tournament"), Ready(1));
 
         // The points of each place, equal scores sharing the best of their places
         private static readonly int[] SOLO_POINTS = { 10, 7, 5, 4 };
@@ -48,18 +21,14 @@ namespace Game.Tests
         {
             using (HostRun run = new HostRun())
             {
-                string window = run.Do(new[] { "wait 10" }.Concat(Press(0, "Action", 3)).Concat(Press(0, "Action", 0))
-                    .Concat(new[] { "click MainMenuWindow PlayLocal", "wait 1", "click MainMenuWindow Tournament", "wait 3" })
-                    .Concat(Press(0, "Action", 0.5f)).Concat(Press(0, "Action", 2))
-                    .Concat(new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 3" })
-                    .Concat(Axis(0, "AxisX", -1)).Concat(new[] { "look" }).ToArray());
+                string window = run.Do(TO_TOURNAMENT.Concat(Axis(0, "AxisX", -1)).Concat(new[] { "look" }).ToArray());
                 Assert.Contains("window opened: TournamentWindow", window);
                 List<string> options = Texts(window, "TournamentWindow");
                 Assert.Contains("1 Player + 3 CPU", options);
                 Assert.Equal("3", options[options.IndexOf("NUMBER OF GAMES") + 1]);
 
                 // Chaos mode off in the advanced settings, for all the games
-                string chaos = run.Do(Press(0, "Action", 1).Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisY", -1))
+                string chaos = run.Do(Press(0, "Action", 1).Concat(Axis(0, "AxisY", -1, 3))
                     .Concat(Press(0, "Action", 1)).Concat(Axis(0, "AxisX", 1)).Concat(new[] { "look" }).ToArray());
                 options = Texts(chaos, "TournamentWindow");
                 Assert.Equal("OFF", options[options.IndexOf("CHAOS MODE") + 1]);
@@ -150,16 +119,11 @@ namespace Game.Tests
         public void RandomRulesSwitchBetweenATimeLimitAndAPointsLimitFromGameToGame()
         {
             // A player who already won a game of each mode, so the points limit is unlocked
-            string save = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(save);
+            string save = NewSave();
             File.WriteAllText(Path.Combine(save, "Unlockables.json"), "{\"m_UnlockedGameRulesPerMode\": [1, 1, 1, 1, 1, 1, 0, 0]}");
             using (HostRun run = new HostRun(save))
             {
-                string window = run.Do(new[] { "wait 10" }.Concat(Press(0, "Action", 3)).Concat(Press(0, "Action", 0))
-                    .Concat(new[] { "click MainMenuWindow PlayLocal", "wait 1", "click MainMenuWindow Tournament", "wait 3" })
-                    .Concat(Press(0, "Action", 0.5f)).Concat(Press(0, "Action", 2))
-                    .Concat(new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 3" })
-                    .Concat(Axis(0, "AxisX", -1)).Concat(Press(0, "Action", 1)).Concat(Axis(0, "AxisX", 1)).Concat(Axis(0, "AxisX", 1))
+                string window = run.Do(TO_TOURNAMENT.Concat(Axis(0, "AxisX", -1)).Concat(Press(0, "Action", 1)).Concat(Axis(0, "AxisX", 1, 2))
                     .Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisX", -1)).Concat(new[] { "look" }).ToArray());
                 List<string> options = Texts(window, "TournamentWindow");
                 Assert.Equal("RANDOM", options[options.IndexOf("GAME RULES") + 1]);
@@ -168,7 +132,7 @@ namespace Game.Tests
                 // Each game shows its limit where the timer stands: 1:30 for a short game on time, "First to" on points
                 List<string> limits = new List<string>();
                 string next = "";
-                run.Do(Axis(0, "AxisY", -1).Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisY", -1)).Concat(Axis(0, "AxisY", -1)).Concat(Press(0, "Action", 0)).ToArray());
+                run.Do(Axis(0, "AxisY", -1, 4).Concat(Press(0, "Action", 0)).ToArray());
                 for (int game = 0; game < 3; game++)
                 {
                     limits.Add(Texts(run.Do("wait 12", "look"), "HUDWindow").First());

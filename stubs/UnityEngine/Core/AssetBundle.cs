@@ -63,23 +63,11 @@ namespace UnityEngine
                 string current = root;
                 foreach (string part in relative.Replace('\\', '/').Split('/'))
                 {
-                    string next = null;
-                    if (Directory.Exists(current))
-                    {
-                        foreach (string entry in Directory.EnumerateDirectories(current))
-                        {
-                            if (string.Equals(Path.GetFileName(entry), part, StringComparison.OrdinalIgnoreCase))
-                            {
-                                next = entry;
-                                break;
-                            }
-                        }
-                    }
-                    if (next == null)
+                    current = Directory.Exists(current) ? JsonAssets.FindEntry(current, part, false) : null;
+                    if (current == null)
                     {
                         return null;
                     }
-                    current = next;
                 }
                 return current;
             }

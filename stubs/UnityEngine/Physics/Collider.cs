@@ -91,12 +91,6 @@ namespace UnityEngine
         [SerializeField] private Vector3 m_Center = Vector3.zero;
         [SerializeField] private Vector3 m_Size = Vector3.one;
 
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
-
         public Vector3 size
         {
             get { return m_Size; }
@@ -111,12 +105,6 @@ namespace UnityEngine
     {
         [SerializeField] private Vector3 m_Center = Vector3.zero;
         [SerializeField] private float m_Radius = 0.5f;
-
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
 
         public float radius
         {
@@ -147,32 +135,9 @@ namespace UnityEngine
         [SerializeField] private Vector3 m_Center = Vector3.zero;
         [SerializeField] private float m_Radius = 0.5f;
         [SerializeField] private float m_Height = 2f;
-        [SerializeField] private int m_Direction = 1;
+        [SerializeField] private int m_Direction = 1;     // the axis it lies along: 0 = x, 1 = y, 2 = z
 
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
-
-        public float radius
-        {
-            get { return m_Radius; }
-            set { m_Radius = value; }
-        }
-
-        public float height
-        {
-            get { return m_Height; }
-            set { m_Height = value; }
-        }
-
-        /// The axis the capsule lies along: 0 = x, 1 = y, 2 = z.
-        public int direction
-        {
-            get { return m_Direction; }
-            set { m_Direction = value; }
-        }
+        public float radius => m_Radius;
 
         internal override Vector3 LocalCenter => m_Center;
 

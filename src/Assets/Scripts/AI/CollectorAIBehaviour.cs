@@ -1,7 +1,7 @@
 using UnityEngine;
 
 //Marble Thief bot: goes for the closest orb that is not yet in its base and brings it there
-public class CollectorAIBehaviour : AIBehaviour
+public class CollectorAIBehaviour : AIBlowTargetBehaviour<CollectorAIBlowTarget>
 {
     private enum CollectorState
     {
@@ -13,31 +13,22 @@ public class CollectorAIBehaviour : AIBehaviour
     private const float CARRY_BLOW_TIME = 4f;
     private const float BEHIND_ORB_DISTANCE = 1f;
 
-    private bool m_HasOrb;
     private float m_OrbCheckTimer;
     private float m_StateTimer;
     private Transform m_BaseTransform;
     private CollectorOrb m_TargetOrb;
-    private CollectorAIBlowTarget m_BlowTarget;
 
-    protected override float MaxBlowTime => m_HasOrb ? CARRY_BLOW_TIME : MAX_BLOW_TIME;
+    protected override float MaxBlowTime => m_IsHolding ? CARRY_BLOW_TIME : MAX_BLOW_TIME;
 
     protected override void Awake()
     {
         base.Awake();
-
-        m_BlowTarget = new CollectorAIBlowTarget(transform, m_AIControl);
-        m_BlowTarget.RegisterOnBlowCanRelease(OnBlowCanRelease);
-
-        Aspire aspire = GetComponent<Aspire>();
-        aspire.RegisterOnObjectStuck(OnObjectStuck);
-        aspire.RegisterOnObjectUnStuck(OnObjectUnstuck);
+        WatchHeld<CollectorOrb>(null);
     }
 
-    public override void SetupAIData(BaseAIData i_AIData)
+    protected override CollectorAIBlowTarget CreateBlowTarget()
     {
-        base.SetupAIData(i_AIData);
-        m_BlowTarget.SetData(i_AIData);
+        return new CollectorAIBlowTarget(transform, m_AIControl);
     }
 
     public void SetBase(Transform i_BaseTransform)
@@ -53,7 +44,7 @@ public class CollectorAIBehaviour : AIBehaviour
         m_SM.AddState((int)CollectorState.Orb);
         m_SM.OnEnter((int)CollectorState.Orb, OnOrbEnter);
         m_SM.OnUpdate((int)CollectorState.Orb, OnOrbUpdate);
-        m_SM.OnExit((int)CollectorState.Orb, OnOrbExit);
+        m_SM.OnExit((int)CollectorState.Orb, ReleaseChargedBlow);
     }
 
     protected override void TakeDecision()
@@ -95,7 +86,7 @@ public class CollectorAIBehaviour : AIBehaviour
         }
 
         //While empty handed, an orb that came closer is worth more
-        if (!m_HasOrb)
+        if (!m_IsHolding)
         {
             m_OrbCheckTimer -= Time.deltaTime;
             if (m_OrbCheckTimer <= 0f)
@@ -115,35 +106,9 @@ public class CollectorAIBehaviour : AIBehaviour
 
         m_BlowTarget.Process(toBase.normalized, m_TargetOrb.transform, BEHIND_ORB_DISTANCE);
     }
-
-    private void OnOrbExit()
-    {
-        if (m_AIControl.GetBlowButton)
-        {
-            ReleaseBlow();
-        }
-    }
     #endregion
 
     #region Events
-    private void OnBlowCanRelease()
-    {
-        ReleaseBlow();
-    }
-
-    private void OnObjectStuck(Rigidbody i_Rigidbody)
-    {
-        if (i_Rigidbody != null && i_Rigidbody.GetComponent<CollectorOrb>() != null)
-        {
-            m_HasOrb = true;
-        }
-    }
-
-    private void OnObjectUnstuck(Rigidbody i_Rigidbody)
-    {
-        m_HasOrb = false;
-    }
-
     protected override void OnPlayerInZoneEnter(Transform i_ClosestPlayer)
     {
         if (m_SM.CurrentState != (int)CollectorState.Orb)

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 //Dodgeball bot: catches the bombs that land on its side and throws them over to the other team
-public class DodgeballAIBehaviour : AIBehaviour
+public class DodgeballAIBehaviour : AIBlowTargetBehaviour<DodgeballAIBlowTarget>
 {
     private enum DodgeballState
     {
@@ -15,11 +15,9 @@ public class DodgeballAIBehaviour : AIBehaviour
     private const float THROW_DOT = 0.9f;
     private const float AIM_DISTANCE = 2f;
 
-    private bool m_HasBall;
     private float m_BallCheckTimer;
     private float m_StateTimer;
     private Dodgeball m_TargetBall;
-    private DodgeballAIBlowTarget m_BlowTarget;
 
     public int TargetBallID => m_TargetBall != null ? m_TargetBall.GetInstanceID() : -1;
 
@@ -29,19 +27,12 @@ public class DodgeballAIBehaviour : AIBehaviour
     protected override void Awake()
     {
         base.Awake();
-
-        m_BlowTarget = new DodgeballAIBlowTarget(transform, m_AIControl);
-        m_BlowTarget.RegisterOnBlowCanRelease(OnBlowCanRelease);
-
-        Aspire aspire = GetComponent<Aspire>();
-        aspire.RegisterOnObjectStuck(OnObjectStuck);
-        aspire.RegisterOnObjectUnStuck(OnObjectUnstuck);
+        WatchHeld<Dodgeball>(OnBallHeld);
     }
 
-    public override void SetupAIData(BaseAIData i_AIData)
+    protected override DodgeballAIBlowTarget CreateBlowTarget()
     {
-        base.SetupAIData(i_AIData);
-        m_BlowTarget.SetData(i_AIData);
+        return new DodgeballAIBlowTarget(transform, m_AIControl);
     }
 
     protected override void InitSM()
@@ -62,7 +53,7 @@ public class DodgeballAIBehaviour : AIBehaviour
     {
         if (OnlineManager.IsConnected && !OnlineManager.IsMaster) { return; }
 
-        if (m_HasBall)
+        if (m_IsHolding)
         {
             m_SM.ChangeState((int)DodgeballState.Throw);
             return;
@@ -116,9 +107,9 @@ public class DodgeballAIBehaviour : AIBehaviour
 
     private void OnGoToBallExit()
     {
-        if (!m_HasBall && m_AIControl.GetBlowButton)
+        if (!m_IsHolding)
         {
-            ReleaseBlow();
+            ReleaseChargedBlow();
         }
     }
     #endregion
@@ -132,7 +123,7 @@ public class DodgeballAIBehaviour : AIBehaviour
 
     private void OnThrowUpdate()
     {
-        if (!m_HasBall)
+        if (!m_IsHolding)
         {
             ChangeState(BaseState.Decision);
             return;
@@ -162,27 +153,12 @@ public class DodgeballAIBehaviour : AIBehaviour
     #endregion
 
     #region Events
-    private void OnBlowCanRelease()
+    private void OnBallHeld()
     {
-        ReleaseBlow();
-    }
-
-    private void OnObjectStuck(Rigidbody i_Rigidbody)
-    {
-        if (i_Rigidbody != null && i_Rigidbody.GetComponent<Dodgeball>() != null)
+        if (CanBehave)
         {
-            m_HasBall = true;
-
-            if (CanBehave)
-            {
-                m_SM.ChangeState((int)DodgeballState.Throw);
-            }
+            m_SM.ChangeState((int)DodgeballState.Throw);
         }
-    }
-
-    private void OnObjectUnstuck(Rigidbody i_Rigidbody)
-    {
-        m_HasBall = false;
     }
 
     //The other team stands behind the net: no chasing the players around

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 //Snowball fight bot: vacuums a free snowball, turns to the closest opponent and throws it
-public class SnowballAIBehaviour : AIBehaviour
+public class SnowballAIBehaviour : AIBlowTargetBehaviour<SnowballAIBlowTarget>
 {
     private enum SnowballState
     {
@@ -16,29 +16,20 @@ public class SnowballAIBehaviour : AIBehaviour
     private const float THROW_RANGE = 12f;
     private const float HOLD_BLOW_TIME = 4f;
 
-    private bool m_HasBall;
     private float m_StateTimer;
     private Snowball m_TargetBall;
-    private SnowballAIBlowTarget m_BlowTarget;
 
-    protected override float MaxBlowTime => m_HasBall ? HOLD_BLOW_TIME : MAX_BLOW_TIME;
+    protected override float MaxBlowTime => m_IsHolding ? HOLD_BLOW_TIME : MAX_BLOW_TIME;
 
     protected override void Awake()
     {
         base.Awake();
-
-        m_BlowTarget = new SnowballAIBlowTarget(transform, m_AIControl);
-        m_BlowTarget.RegisterOnBlowCanRelease(OnBlowCanRelease);
-
-        Aspire aspire = GetComponent<Aspire>();
-        aspire.RegisterOnObjectStuck(OnObjectStuck);
-        aspire.RegisterOnObjectUnStuck(OnObjectUnstuck);
+        WatchHeld<Snowball>(OnBallHeld);
     }
 
-    public override void SetupAIData(BaseAIData i_AIData)
+    protected override SnowballAIBlowTarget CreateBlowTarget()
     {
-        base.SetupAIData(i_AIData);
-        m_BlowTarget.SetData(i_AIData);
+        return new SnowballAIBlowTarget(transform, m_AIControl);
     }
 
     protected override void InitSM()
@@ -59,7 +50,7 @@ public class SnowballAIBehaviour : AIBehaviour
     {
         if (OnlineManager.IsConnected && !OnlineManager.IsMaster) { return; }
 
-        if (m_HasBall)
+        if (m_IsHolding)
         {
             m_SM.ChangeState((int)SnowballState.Throw);
             return;
@@ -97,9 +88,9 @@ public class SnowballAIBehaviour : AIBehaviour
 
     private void OnGetBallExit()
     {
-        if (!m_HasBall && m_AIControl.GetBlowButton)
+        if (!m_IsHolding)
         {
-            ReleaseBlow();
+            ReleaseChargedBlow();
         }
     }
     #endregion
@@ -114,7 +105,7 @@ public class SnowballAIBehaviour : AIBehaviour
 
     private void OnThrowUpdate()
     {
-        if (!m_HasBall)
+        if (!m_IsHolding)
         {
             ChangeState(BaseState.Decision);
             return;
@@ -184,32 +175,17 @@ public class SnowballAIBehaviour : AIBehaviour
     #endregion
 
     #region Events
-    private void OnBlowCanRelease()
+    private void OnBallHeld()
     {
-        ReleaseBlow();
-    }
-
-    private void OnObjectStuck(Rigidbody i_Rigidbody)
-    {
-        if (i_Rigidbody != null && i_Rigidbody.GetComponent<Snowball>() != null)
+        if (CanBehave)
         {
-            m_HasBall = true;
-
-            if (CanBehave)
-            {
-                m_SM.ChangeState((int)SnowballState.Throw);
-            }
+            m_SM.ChangeState((int)SnowballState.Throw);
         }
-    }
-
-    private void OnObjectUnstuck(Rigidbody i_Rigidbody)
-    {
-        m_HasBall = false;
     }
 
     protected override void OnPlayerInZoneEnter(Transform i_ClosestPlayer)
     {
-        if (!m_HasBall && m_SM.CurrentState != (int)SnowballState.GetBall)
+        if (!m_IsHolding && m_SM.CurrentState != (int)SnowballState.GetBall)
         {
             base.OnPlayerInZoneEnter(i_ClosestPlayer);
         }

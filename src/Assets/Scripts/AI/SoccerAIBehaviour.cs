@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 //Soccer and Hockey bot: the team's closest bot to the ball plays it towards the opposite net, the others hold their zone
-public class SoccerAIBehaviour : AIBehaviour
+public class SoccerAIBehaviour : AIBlowTargetBehaviour<SoccerAIBlowTarget>
 {
     private enum SoccerState
     {
@@ -15,20 +15,10 @@ public class SoccerAIBehaviour : AIBehaviour
 
     private float m_RoleCheckTimer;
     private float m_ZoneTimer;
-    private SoccerAIBlowTarget m_BlowTarget;
 
-    protected override void Awake()
+    protected override SoccerAIBlowTarget CreateBlowTarget()
     {
-        base.Awake();
-
-        m_BlowTarget = new SoccerAIBlowTarget(transform, m_AIControl);
-        m_BlowTarget.RegisterOnBlowCanRelease(OnBlowCanRelease);
-    }
-
-    public override void SetupAIData(BaseAIData i_AIData)
-    {
-        base.SetupAIData(i_AIData);
-        m_BlowTarget.SetData(i_AIData);
+        return new SoccerAIBlowTarget(transform, m_AIControl);
     }
 
     protected override void InitSM()
@@ -38,7 +28,7 @@ public class SoccerAIBehaviour : AIBehaviour
         m_SM.AddState((int)SoccerState.Attack);
         m_SM.OnEnter((int)SoccerState.Attack, OnAttackEnter);
         m_SM.OnUpdate((int)SoccerState.Attack, OnAttackUpdate);
-        m_SM.OnExit((int)SoccerState.Attack, OnAttackExit);
+        m_SM.OnExit((int)SoccerState.Attack, ReleaseChargedBlow);
 
         m_SM.AddState((int)SoccerState.HoldZone);
         m_SM.OnEnter((int)SoccerState.HoldZone, OnHoldZoneEnter);
@@ -141,14 +131,6 @@ public class SoccerAIBehaviour : AIBehaviour
 
         m_BlowTarget.Process(toNet.normalized, ball, level.BallSize * 0.5f);
     }
-
-    private void OnAttackExit()
-    {
-        if (m_AIControl.GetBlowButton)
-        {
-            ReleaseBlow();
-        }
-    }
     #endregion
 
     #region Hold Zone
@@ -186,11 +168,6 @@ public class SoccerAIBehaviour : AIBehaviour
         SetTarget(position);
     }
     #endregion
-
-    private void OnBlowCanRelease()
-    {
-        ReleaseBlow();
-    }
 
     //Pushes an opponent that comes close, unless busy with the ball
     protected override void OnPlayerInZoneEnter(Transform i_ClosestPlayer)
