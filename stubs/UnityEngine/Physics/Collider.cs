@@ -73,15 +73,7 @@ namespace UnityEngine
         private Bounds WorldBounds(Vector3 i_Center, Vector3 i_Extents)
         {
             Transform l_Transform = transform;
-            Quaternion l_Rotation = l_Transform.rotation;
-            Vector3 l_Extents = Vector3.Scale(i_Extents, l_Transform.lossyScale);
-            Vector3 l_X = l_Rotation * new Vector3(l_Extents.x, 0f, 0f);
-            Vector3 l_Y = l_Rotation * new Vector3(0f, l_Extents.y, 0f);
-            Vector3 l_Z = l_Rotation * new Vector3(0f, 0f, l_Extents.z);
-            Vector3 l_WorldExtents = new Vector3(
-                Math.Abs(l_X.x) + Math.Abs(l_Y.x) + Math.Abs(l_Z.x),
-                Math.Abs(l_X.y) + Math.Abs(l_Y.y) + Math.Abs(l_Z.y),
-                Math.Abs(l_X.z) + Math.Abs(l_Y.z) + Math.Abs(l_Z.z));
+            Vector3 l_WorldExtents = Physics.TurnedExtents(l_Transform.rotation, Vector3.Scale(i_Extents, l_Transform.lossyScale));
             return new Bounds(l_Transform.TransformPoint(i_Center), l_WorldExtents * 2f);
         }
     }

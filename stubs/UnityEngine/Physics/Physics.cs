@@ -132,16 +132,21 @@ namespace UnityEngine
             return l_Count;
         }
 
-        public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        /// The half extents of the axis-aligned box that holds a box of these half extents turned by i_Rotation.
+        internal static Vector3 TurnedExtents(Quaternion i_Rotation, Vector3 i_HalfExtents)
         {
-            Vector3 l_X = orientation * new Vector3(halfExtents.x, 0f, 0f);
-            Vector3 l_Y = orientation * new Vector3(0f, halfExtents.y, 0f);
-            Vector3 l_Z = orientation * new Vector3(0f, 0f, halfExtents.z);
-            Vector3 l_Extents = new Vector3(
+            Vector3 l_X = i_Rotation * new Vector3(i_HalfExtents.x, 0f, 0f);
+            Vector3 l_Y = i_Rotation * new Vector3(0f, i_HalfExtents.y, 0f);
+            Vector3 l_Z = i_Rotation * new Vector3(0f, 0f, i_HalfExtents.z);
+            return new Vector3(
                 Math.Abs(l_X.x) + Math.Abs(l_Y.x) + Math.Abs(l_Z.x),
                 Math.Abs(l_X.y) + Math.Abs(l_Y.y) + Math.Abs(l_Z.y),
                 Math.Abs(l_X.z) + Math.Abs(l_Y.z) + Math.Abs(l_Z.z));
-            Bounds l_Box = new Bounds(center, l_Extents * 2f);
+        }
+
+        public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            Bounds l_Box = new Bounds(center, TurnedExtents(orientation, halfExtents) * 2f);
             int l_Count = 0;
             foreach (Collider l_Collider in QueryColliders(layerMask, queryTriggerInteraction))
             {
