@@ -24,7 +24,8 @@ public class GameHost
     private List<BaseWindow> m_OpenWindows = new List<BaseWindow>();
     private Dictionary<string, Photon.Realtime.Room> m_ServerRooms = new Dictionary<string, Photon.Realtime.Room>();
 
-    public bool HasQuit { get; private set; }
+    // The program ends when the game quits, as it does on `quit`.
+    public bool HasQuit => Engine.QuitRequested;
 
     public GameHost(TextWriter i_Out)
     {
@@ -310,7 +311,6 @@ public class GameHost
     private void Quit()
     {
         Engine.Quit();
-        HasQuit = true;
     }
 
     private void WatchWindows()

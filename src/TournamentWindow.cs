@@ -441,7 +441,10 @@ public class TournamentWindow : BaseNavigationWindow
         base.DecrementPage();
 
         if (isGoingToParticipants)
+        {
             m_PanelFlowAnimator.SetBool(PARTICIPANTS_HASH, true);
+            m_CurrentOption = (int)Option.Participants;
+        }
         else
             m_PanelFlowAnimator.SetBool(ADVANCED_SETTINGS_HASH, false);
     }

@@ -1,11 +1,12 @@
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class BootTests
     {
         [Fact]
-        public void BootReachesTheMainMenuAfterAButtonOnTheTitleScreen()
+        public void BootReachesTheMainMenuAfterAButtonOnTheTitleScreenAndTheQuitPopupEndsTheProgram()
         {
             using (HostRun run = new HostRun())
             {
@@ -22,6 +23,11 @@ namespace Game.Tests
                 Assert.Contains("text: LOCAL GAME", menu);
                 Assert.Contains("text: ONLINE GAME", menu);
                 Assert.Contains("text: EXTRAS", menu);
+
+                // Back to the title screen, where Cancel asks to quit: Yes ends the program
+                string quit = run.Do(Steps(Press(0, "Cancel", 3), Press(0, "Cancel", 2), Press(0, "Action", 0), new[] { "click QuitPopup Quit", "wait 1" }));
+                Assert.Contains("window opened: QuitPopup", quit);
+                Assert.True(run.HasQuit);
                 Assert.DoesNotContain("[Exception]", run.Transcript);
             }
         }

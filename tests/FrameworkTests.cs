@@ -118,7 +118,6 @@ namespace Game.Tests
             sm.ChangeState(1);
             sm.UpdateSM();
             Assert.Equal(new[] { "enter0", "update0", "exit0 next1", "enter1", "update1" }, calls);
-            Assert.Equal(0, sm.PreviousState);
             Assert.Equal(1, sm.CurrentState);
         }
 

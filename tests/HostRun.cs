@@ -63,6 +63,8 @@ namespace Game.Tests
 
         public string Transcript => m_Output.ToString();
 
+        public bool HasQuit => (bool)m_Host.GetType().GetProperty("HasQuit").GetValue(m_Host);
+
         // A type of this run's own game, host or stand-ins.
         public Type GameType(string i_Name)
         {

@@ -491,13 +491,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheCpuDifficultySetsHowFastTheBotsDecideAndHowLongTheyCharge()
+        public void TheCpuDifficultySetsHowFastTheBotsDecideAndHowLongTheyChargeAndABotFollowsTheOpponentItsAttackPicks()
         {
             foreach (int steps in new[] { -1, 1 })
             {
                 using (HostRun run = new HostRun())
                 {
-                    string match = run.Do(ToMatch(1, SNOWBALL, false, steps));
+                    string match = run.Do(ToMatch(1, PERFECT_STORM, false, steps));
                     Assert.Contains("window opened: HUDWindow", match);
                     Game game = new Game(run);
 
@@ -517,6 +517,15 @@ namespace Game.Tests
                             Assert.InRange(blow, charge[0], charge[1]);
                         }
                     }
+
+                    // No follow roll: the attack roll picks an opponent, and the bot follows it
+                    object attacker = bots[0];
+                    Set(Get(attacker, "m_AIData"), "m_FollowChance", 0f);
+                    Set(Get(attacker, "m_AIData"), "m_AttackChance", 1f);
+                    Set(attacker, "m_TargetToFollow", null);
+                    Call(attacker, "TakeDecision");
+                    Assert.NotNull(Get(attacker, "m_TargetToFollow"));
+                    Assert.Equal(2, Get(Get(attacker, "m_SM"), "CurrentState"));
                 }
             }
         }

@@ -51,6 +51,10 @@ namespace Game.Tests
                 string guest = run.Do("press 0 Action", "release 0 Action", "wait 1", "server join", "wait 1", "look");
                 Assert.Contains("text: 2 Players + 4 CPU", guest);
 
+                // Back from the settings, the stick changes the participants
+                string participants = run.Do(Steps(Press(0, "Cancel", 2), Axis(0, "AxisX", -1), new[] { "look" }, Press(0, "Action", 2)));
+                Assert.Contains("text: 2 Players + 2 CPU", participants);
+
                 string selection = run.Do("click TournamentOnlineWindow StartTournament", "wait 4", "look");
                 Assert.Contains("window opened: CharacterSelectionWindow", selection);
                 Assert.Contains("text: Guest 2", selection);
@@ -67,7 +71,7 @@ namespace Game.Tests
                 Assert.Contains("scene loaded: TournamentWinCutscene", tournament);
                 Assert.Contains("window opened: TournamentResultWindow", tournament);
                 Assert.Contains("window opened: TournamentOnlineWindow", tournament);
-                Assert.Contains("text: 2 Players + 4 CPU", run.Do("look"));
+                Assert.Contains("text: 2 Players + 2 CPU", run.Do("look"));
                 Assert.DoesNotContain("[Exception]", run.Transcript);
             }
         }

@@ -16,7 +16,7 @@ namespace Game.Tests
         private static readonly string[] ACCEPT = Press(0, "Action", 1);
         // At the main menu, a button pressed there first.
         private static readonly string[] TO_MENU = Steps(TO_MAIN_MENU, ACCEPT);
-        private static readonly string[] TO_SHOP = { "click MainMenuWindow Extras", "wait 1", "click MainMenuWindow Shop", "wait 3" };
+        private static readonly string[] TO_SHOP = { "click MainMenuWindow Extras", "wait 1", "click MainMenuWindow AchievementsSubMenu", "wait 1", "click MainMenuWindow Shop", "wait 3" };
 
         // One human on each side: any game but a draw is won by one of them; after a draw, a rematch.
         private static string WinAQuickGame(HostRun i_Run)

@@ -372,6 +372,11 @@ public class MainMenuWindow : BaseNavigationWindow
 							( (AchievementsWindow)Singleton<WindowManager>.Instance.GetWindow(WindowID.AchievementsWindow) ).Setup( m_LastAcceptControllerID );
 							break;
 
+						case GameManager.SubSelection.Shop:
+							Singleton<WindowManager>.Instance.AddWindow( WindowID.AchievementsRewardsShopWindow, -1, true );
+							( (ShopWindow)Singleton<WindowManager>.Instance.GetWindow(WindowID.AchievementsRewardsShopWindow) ).Setup( m_LastAcceptControllerID );
+							break;
+
 						case GameManager.SubSelection.Content:
 							Singleton<WindowManager>.Instance.AddWindow( WindowID.AchievementsUnlockedContentWindow, -1, true );
 							( (UnlockedContentWindow)Singleton<WindowManager>.Instance.GetWindow(WindowID.AchievementsUnlockedContentWindow) ).Setup( m_LastAcceptControllerID );

@@ -257,6 +257,7 @@ public class AIBehaviour : MonoBehaviour
             if (randomPlayer != null)
             {
                 m_TargetToFollow = randomPlayer.transform;
+                chosenAction = BaseAction.Follow;
             }
         }
 

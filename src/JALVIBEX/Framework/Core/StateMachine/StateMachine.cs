@@ -23,13 +23,11 @@ namespace JALVIBEX
 
         private int  m_CurrentState  = NO_STATE;
         private int  m_NextState     = NO_STATE;
-        private int  m_PreviousState = NO_STATE;
         private bool m_IsUpdating    = false;
         private bool m_EnteredOutside = false;
 
         public int CurrentState  { get { return m_CurrentState; } }
         public int NextState     { get { return m_NextState; } }
-        public int PreviousState { get { return m_PreviousState; } }
 
         public void AddState(int i_ID)
         {
@@ -60,7 +58,6 @@ namespace JALVIBEX
 
         public void Init(int i_ID)
         {
-            m_PreviousState = NO_STATE;
             m_CurrentState  = NO_STATE;
             Enter(i_ID);
         }
@@ -77,7 +74,6 @@ namespace JALVIBEX
             if (m_States.TryGetValue(m_CurrentState, out current) && current.m_OnExit != null)
                 current.m_OnExit();
 
-            m_PreviousState = m_CurrentState;
             Enter(i_ID);
         }
 
