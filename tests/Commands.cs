@@ -83,6 +83,13 @@ namespace Game.Tests
                 new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 12" });
         }
 
+        // The same match in points, the mode's points unlocked: its first limit, six participants.
+        public static string[] ToPointsMatch(int i_ModeSteps)
+        {
+            return Steps(TO_CHARACTER_SELECTION, Ready(1), Axis(0, "AxisX", 1, i_ModeSteps), Press(0, "Action", 1), Axis(0, "AxisX", -1), Axis(0, "AxisY", -1, 2),
+                Axis(0, "AxisY", -1, 4), Press(0, "Action", 2), new[] { "click SelectSidesConfirmationPopup OnClickYes", "wait 12" });
+        }
+
         // The texts a look shows for that window.
         public static List<string> Texts(string i_Look, string i_Window)
         {

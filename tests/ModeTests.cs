@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -13,11 +14,11 @@ namespace Game.Tests
     public class ModeTests
     {
         #region Helpers
-        // The results of a free for all: the four players' points, best first (between the names, the human's label and place;
+        // The results of a free for all: the players' points, best first (between the names, the human's label and place;
         // the winners of a tie are shown again after them).
-        private static List<int> FreeForAllScores(string i_Look)
+        private static List<int> FreeForAllScores(string i_Look, int i_Players)
         {
-            return Numbers(Texts(i_Look, "ResultWindow").Skip(1)).Take(4).ToList();
+            return Numbers(Texts(i_Look, "ResultWindow").Skip(1)).Take(i_Players).ToList();
         }
 
         // The end game stats of a free for all: each player's place and stats, by the stats' names.
@@ -39,17 +40,24 @@ namespace Game.Tests
             return players;
         }
 
-        // A match of a free for all mode to its results and stats.
-        private static void PlayFreeForAll(int i_ModeSteps, out List<int> o_Scores, out List<Dictionary<string, int>> o_Stats, out string o_Transcript)
+        // A match of a free for all mode to its results and stats; in points (unlocked in the save), to its limit with six players.
+        private static void PlayFreeForAll(int i_ModeSteps, out List<int> o_Scores, out List<Dictionary<string, int>> o_Stats, out string o_Transcript, bool i_Points = false)
         {
-            using (HostRun run = new HostRun())
+            int players = i_Points ? 6 : 4;
+            string save = NewSave();
+            if (i_Points)
+                File.WriteAllText(Path.Combine(save, "Unlockables.json"), "{\"m_UnlockedGameRulesPerMode\": [" + string.Join(", ", Enumerable.Range(0, 7).Select(m => m == i_ModeSteps ? 1 : 0)) + "]}");
+            using (HostRun run = new HostRun(save))
             {
-                string match = run.Do(ToMatch(1, i_ModeSteps, false));
+                string match = run.Do(i_Points ? ToPointsMatch(i_ModeSteps) : ToMatch(1, i_ModeSteps, false));
                 Assert.Contains("window opened: HUDWindow", match);
 
-                string results = run.Do("wait 80", "look");
+                string results = run.Do("wait 80");
+                for (int i = 0; i < 30 && !results.Contains("window opened: ResultWindow"); i++)
+                    results += run.Do("wait 10");
+                results += run.Do("look");
                 Assert.Contains("window opened: ResultWindow", results);
-                o_Scores = FreeForAllScores(results);
+                o_Scores = FreeForAllScores(results, players);
 
                 string stats = run.Do(Press(0, "Action", 1).Concat(Press(0, "Action", 5)).Concat(new[] { "look" }).ToArray());
                 Assert.Contains("window opened: EndGameStatsWindow", stats);
@@ -57,9 +65,9 @@ namespace Game.Tests
                 o_Transcript = run.Transcript;
             }
 
-            Assert.Equal(4, o_Scores.Count);
+            Assert.Equal(players, o_Scores.Count);
             Assert.Equal(o_Scores.OrderByDescending(s => s), o_Scores);
-            Assert.Equal(4, o_Stats.Count);
+            Assert.Equal(players, o_Stats.Count);
             Assert.DoesNotContain("[Exception]", o_Transcript);
         }
 
@@ -249,10 +257,10 @@ namespace Game.Tests
         [Fact]
         public void CollectorOrbsGiveTheWin()
         {
-            PlayFreeForAll(COLLECTOR, out List<int> scores, out List<Dictionary<string, int>> stats, out _);
+            PlayFreeForAll(COLLECTOR, out List<int> scores, out List<Dictionary<string, int>> stats, out _, true);
 
-            // The orbs a base took, small and big, are its owner's points
-            Assert.True(scores[0] > 0);
+            // The orbs a base took, small and big, are its owner's points, up to the first to 15
+            Assert.True(scores[0] >= 15);
             Assert.Equal(scores.Sum(), stats.Sum(s => s["Points"] + s["Big marbles"]));
             Assert.Equal(scores[0], stats.Where(s => s["place"] == 1).Max(s => s["Points"] + s["Big marbles"]));
         }

@@ -152,7 +152,7 @@ namespace Game.Tests
         // The value the sound engine holds for that RTPC.
         private static float? Rtpc(HostRun i_Run, string i_Name)
         {
-            return (float?)i_Run.GameType("AkStandIn").GetMethod("GetRTPC").Invoke(null, new object[] { i_Name, null });
+            return (float?)i_Run.GameType("AkStandIn").GetMethod("GetRTPC").Invoke(null, new object[] { i_Name });
         }
 
         private static string[] Names(IList i_Values)

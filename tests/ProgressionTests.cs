@@ -262,9 +262,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AWonQuickGameEarnsAnAchievementItsCoinsAndARewardThatStayAfterShoppingAndARestart()
+        public void AWonQuickGameUnlocksTheAchievementsWhoseConditionsItMeetsAndItsCoinsAndRewardStayAfterShoppingAndARestart()
         {
             string save = NewSave();
+            SeedCoins(save, 0, Achievement("General_Play30Games", false, 29), Achievement("General_Earn10kCoins", false, 9600));
 
             using (HostRun run = new HostRun(save))
             {
@@ -282,9 +283,9 @@ namespace Game.Tests
 
                 run.Do(Steps(ACCEPT, new[] { "wait 2", "click ContinuePopup ReturnToMainMenu", "wait 6" }, ACCEPT));
                 string shop = run.Do(Steps(TO_SHOP, new[] { "look" }));
-                Assert.Contains("text: 0500", shop);
+                Assert.Contains("text: 1500", shop);
                 string bought = run.Do(Steps(Axis(0, "AxisY", -1), Axis(0, "AxisX", 1), ACCEPT, new[] { "look" }));
-                Assert.Contains("text: 0200", bought);
+                Assert.Contains("text: 1200", bought);
                 Assert.DoesNotContain("[Exception]", run.Transcript);
             }
 
@@ -293,27 +294,12 @@ namespace Game.Tests
                 run.Do(TO_MENU);
                 string achievements = run.Do("click MainMenuWindow Extras", "wait 1", "click MainMenuWindow AchievementsSubMenu", "wait 1", "click MainMenuWindow Achievements", "wait 3", "look");
                 Assert.Contains("text: Quick winner", achievements);
-                Assert.Contains("text: 2/14", achievements);
-                Assert.Contains("text: 0200", achievements);
+                Assert.Contains("text: 4/14", achievements);
+                Assert.Contains("text: 1200", achievements);
                 Assert.DoesNotContain("[Exception]", run.Transcript);
             }
 
             Assert.Contains(10, BoughtAccessories(save));
-            Assert.True((bool)Read(save, "Achievements")["m_AchievementSaveInfos"].AsArray().First(a => (string)a["m_ID"] == "General_WinQuickGame")["m_IsUnlocked"]);
-            Assert.Equal(new List<int> { (int)UnlockableManager.UnlockType.Points_Dodgeball }, Read(save, "Unlockables")["m_UnlockOrder"].AsArray().Select(n => (int)n).ToList());
-        }
-
-        [Fact]
-        public void AMatchUnlocksOnlyTheAchievementsWhoseConditionsItMeets()
-        {
-            string save = NewSave();
-            SeedCoins(save, 0, Achievement("General_Play30Games", false, 29), Achievement("General_Earn10kCoins", false, 9600));
-
-            using (HostRun run = new HostRun(save))
-            {
-                Assert.Contains("window opened: ResultWindow_Teams", WinAQuickGame(run));
-            }
-
             JsonArray infos = Read(save, "Achievements")["m_AchievementSaveInfos"].AsArray();
             Func<string, bool> unlocked = id => (bool)infos.First(a => (string)a["m_ID"] == id)["m_IsUnlocked"];
             // A won game, the 30th game, and the coins of both past 10000
@@ -326,7 +312,7 @@ namespace Game.Tests
             Assert.False(unlocked("General_WinFreeForAllHumans"));
             // Medium CPU: a win in each mode counts only against hard ones or humans only
             Assert.Equal(0f, (float)infos.First(a => (string)a["m_ID"] == "General_WinEachMode")["m_Current"]);
-            Assert.Equal(250 + 250 + 500 + 500, Coins(save));
+            Assert.Equal(new List<int> { (int)UnlockableManager.UnlockType.Points_Dodgeball }, Read(save, "Unlockables")["m_UnlockOrder"].AsArray().Select(n => (int)n).ToList());
         }
 
         [Fact]

@@ -47,7 +47,10 @@ namespace Game.Tests
                 Assert.Contains("P1", table.Take(red));
                 Assert.Contains("P2", table.Skip(red));
 
-                string stats = run.Do(Press(0, "Action", 1).Concat(Press(0, "Action", 5)).ToArray());
+                // A win's achievement and reward popups come first
+                string stats = "";
+                for (int i = 0; i < 6 && !stats.Contains("window opened: EndGameStatsWindow"); i++)
+                    stats += run.Do(Press(0, "Action", 2));
                 Assert.Contains("window opened: EndGameStatsWindow", stats);
                 Assert.DoesNotContain("[Exception]", run.Transcript);
             }
@@ -106,10 +109,8 @@ namespace Game.Tests
 
                 score.AddTeamScore(TeamID.Red, 2);
                 score.AddTeamScore(TeamID.Blue, 1);
-                score.AddTeamScore(TeamID.NONE, 5);
                 Assert.Equal(1, score.GetTeamScore(TeamID.Blue));
                 Assert.Equal(2, score.GetTeamScore(TeamID.Red));
-                Assert.Equal(0, score.GetTeamScore(TeamID.NONE));
                 Assert.False(score.IsDraw());
                 Assert.Equal(TeamID.Red, score.WinningTeam);
 

@@ -36,11 +36,6 @@ namespace Rewired
             return m_Actions.GetAnyButtonDown();
         }
 
-        public float GetAxis(string actionName)
-        {
-            return m_Actions.GetAxis(actionName);
-        }
-
         public float GetAxisRaw(string actionName)
         {
             return m_Actions.GetAxis(actionName);

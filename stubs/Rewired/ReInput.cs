@@ -41,14 +41,6 @@ namespace Rewired
             s_Players.GetPlayer(i_PlayerId).m_Actions.SetAxis(i_Axis, i_Value);
         }
 
-        // Stand-in only: every player back to no button held and no axis moved, the configuration to its defaults.
-        public static void Reset()
-        {
-            s_Players = new PlayerHelper();
-            s_Controllers = new ControllerHelper();
-            s_Configuration = new ConfigHelper();
-        }
-
         public sealed class PlayerHelper
         {
             private readonly Player[] m_Players = new Player[PLAYER_COUNT];

@@ -8,17 +8,16 @@ public enum AKRESULT
     AK_Fail = 2,
 }
 
-// Plays nothing: keeps what was posted, set and loaded in AkStandIn, where a caller can read it.
+// Plays nothing: keeps the banks loaded and the global RTPC values set in AkStandIn.
 public static class AkSoundEngine
 {
     public static uint PostEvent(string in_pszEventName, GameObject in_gameObjectID)
     {
-        return AkStandIn.Post(in_pszEventName, in_gameObjectID);
+        return AkStandIn.Post();
     }
 
     public static AKRESULT StopPlayingID(uint in_playingID)
     {
-        AkStandIn.Stop(in_playingID);
         return AKRESULT.AK_Success;
     }
 
@@ -36,7 +35,6 @@ public static class AkSoundEngine
 
     public static AKRESULT SetState(string in_pszStateGroup, string in_pszState)
     {
-        AkStandIn.SetState(in_pszStateGroup, in_pszState);
         return AKRESULT.AK_Success;
     }
 
@@ -53,13 +51,11 @@ public static class AkSoundEngine
 
     public static AKRESULT Suspend(bool in_bRenderAnyway = false)
     {
-        AkStandIn.SetSuspended(true);
         return AKRESULT.AK_Success;
     }
 
     public static AKRESULT WakeupFromSuspend()
     {
-        AkStandIn.SetSuspended(false);
         return AKRESULT.AK_Success;
     }
 }

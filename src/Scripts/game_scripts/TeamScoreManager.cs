@@ -26,11 +26,6 @@ public class TeamScoreManager : ScoreManager
 
     public int GetTeamScore(TeamID i_TeamID)
     {
-        if (i_TeamID != TeamID.Blue && i_TeamID != TeamID.Red)
-        {
-            return 0;
-        }
-
         return m_TeamScores[(int)i_TeamID];
     }
 
@@ -57,11 +52,6 @@ public class TeamScoreManager : ScoreManager
 
     public void AddScore(TeamID i_TeamID, int i_Score)
     {
-        if (i_TeamID != TeamID.Blue && i_TeamID != TeamID.Red)
-        {
-            return;
-        }
-
         m_TeamScores[(int)i_TeamID] += i_Score;
 
         CheckTargetReached(m_TeamScores[(int)i_TeamID]);

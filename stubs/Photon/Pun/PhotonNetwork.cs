@@ -143,15 +143,6 @@ namespace Photon.Pun
             m_State = ClientState.Disconnected;
             Dispatch<MonoBehaviourPunCallbacks>((target) => target.OnDisconnected(i_Cause));
         }
-
-        internal static void ResetClient()
-        {
-            LeaveCurrentRoom();
-            m_InLobby = false;
-            m_OperationPending = false;
-            m_State = ClientState.Disconnected;
-            m_LocalPlayer.CustomProperties.Clear();
-        }
         #endregion
 
         #region LOBBY
@@ -439,7 +430,7 @@ namespace Photon.Pun
             instance.SetActive(wasActive);
             m_Instantiated.Add(instance);
 
-            PhotonMessageInfo info = new PhotonMessageInfo(views.Length > 0 ? views[0] : null);
+            PhotonMessageInfo info = new PhotonMessageInfo();
             foreach (Component component in instance.GetComponents<Component>())
             {
                 IPunInstantiateMagicCallback callback = component as IPunInstantiateMagicCallback;

@@ -139,7 +139,7 @@ namespace Photon.Pun
                     {
                         stream.SendNext(value);
                     }
-                    observable.OnPhotonSerializeView(stream, new PhotonMessageInfo(i_View));
+                    observable.OnPhotonSerializeView(stream, new PhotonMessageInfo());
                 }
             });
         }
@@ -166,16 +166,6 @@ namespace Photon.Pun
                     Debug.LogError(e.ToString());
                 }
             }
-        }
-
-        // Forgets every room and what waits to be sent, and disconnects this client without a callback.
-        public static void Reset()
-        {
-            m_Rooms.Clear();
-            m_RemovedRooms.Clear();
-            m_Pending.Clear();
-            m_RoomListQueued = false;
-            PhotonNetwork.ResetClient();
         }
         #endregion
 

@@ -33,14 +33,6 @@ namespace Photon.Pun
 
     public struct PhotonMessageInfo
     {
-        private readonly PhotonView m_PhotonView;
-
-        internal PhotonMessageInfo(PhotonView i_PhotonView)
-        {
-            m_PhotonView = i_PhotonView;
-        }
-
-        public PhotonView photonView { get { return m_PhotonView; } }
     }
 
     // Nothing is observed for a single client in the process; a stream only holds what was written into it.

@@ -41,7 +41,7 @@ namespace UnityEngine
         }
     }
 
-    /// Keeps its parameters, triggers, layer weights and the state last played; animates nothing.
+    /// Keeps its parameters, triggers and the state last played; animates nothing.
     public class Animator : Behaviour
     {
         private static readonly uint[] s_CrcTable = BuildCrcTable();
@@ -53,7 +53,6 @@ namespace UnityEngine
         private readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
         private readonly Dictionary<int, int> m_Integers = new Dictionary<int, int>();
         private readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
-        private readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float>();
         private readonly Dictionary<int, State> m_States = new Dictionary<int, State>();
 
         private struct State
@@ -66,12 +65,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
 
         public AnimatorUpdateMode updateMode { get; set; } = AnimatorUpdateMode.Normal;
-
-        public RuntimeAnimatorController runtimeAnimatorController
-        {
-            get { return m_Controller; }
-            set { m_Controller = value; }
-        }
 
         /// The parameters set on this animator so far.
         public AnimatorControllerParameter[] parameters => new List<AnimatorControllerParameter>(m_Parameters.Values).ToArray();
@@ -98,35 +91,18 @@ namespace UnityEngine
             SetParameter(m_Bools, id, true, AnimatorControllerParameterType.Trigger);
             SendEvents(id);
         }
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => SetParameter(m_Bools, id, false, AnimatorControllerParameterType.Trigger);
 
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetBool(int id, bool value) => SetParameter(m_Bools, id, value, AnimatorControllerParameterType.Bool);
-        public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => m_Bools.TryGetValue(id, out bool l_Value) && l_Value;
 
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public void SetFloat(int id, float value) => SetParameter(m_Floats, id, value, AnimatorControllerParameterType.Float);
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) => m_Floats.TryGetValue(id, out float l_Value) ? l_Value : 0f;
 
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
         public void SetInteger(int id, int value) => SetParameter(m_Integers, id, value, AnimatorControllerParameterType.Int);
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => m_Integers.TryGetValue(id, out int l_Value) ? l_Value : 0;
 
         public void SetLayerWeight(int layerIndex, float weight)
         {
-            m_LayerWeights[layerIndex] = weight;
         }
-
-        public float GetLayerWeight(int layerIndex)
-        {
-            return m_LayerWeights.TryGetValue(layerIndex, out float l_Weight) ? l_Weight : (layerIndex == 0 ? 1f : 0f);
-        }
-
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
 
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {

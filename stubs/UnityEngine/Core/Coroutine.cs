@@ -151,17 +151,6 @@ namespace UnityEngine
             Finish(i_Coroutine, false);
         }
 
-        internal static void Stop(MonoBehaviour i_Owner, IEnumerator i_Routine)
-        {
-            foreach (Coroutine coroutine in s_Running.ToArray())
-            {
-                if (coroutine.m_Owner == i_Owner && coroutine.m_Routine == i_Routine)
-                {
-                    Finish(coroutine, false);
-                }
-            }
-        }
-
         internal static void StopAll(MonoBehaviour i_Owner)
         {
             foreach (Coroutine coroutine in s_Running.ToArray())

@@ -304,17 +304,6 @@ namespace UnityEngine
             return 0;
         }
 
-        internal static IEnumerable<GameObject> LiveGameObjects()
-        {
-            foreach (GameObject go in s_GameObjects.ToArray())
-            {
-                if (!go.m_Destroyed && !go.m_Dormant)
-                {
-                    yield return go;
-                }
-            }
-        }
-
         internal static List<GameObject> RootsExcept(int i_SceneHandle)
         {
             List<GameObject> roots = new List<GameObject>();

@@ -16,10 +16,6 @@ namespace UnityEngine
 
         private string m_Tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, false)
         {
         }
@@ -33,11 +29,6 @@ namespace UnityEngine
             m_Transform.m_GameObject = this;
             m_Components.Add(m_Transform);
             Engine.RegisterGameObject(this);
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public Transform transform

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         private static int s_Width = 1920;
         private static int s_Height = 1080;
-        private static bool s_FullScreen = true;
 
         private static readonly Resolution[] s_Resolutions =
         {
@@ -40,7 +39,6 @@ namespace UnityEngine
         {
             s_Width = width;
             s_Height = height;
-            s_FullScreen = fullscreen;
         }
     }
 

@@ -18,16 +18,6 @@ namespace UnityEngine.Events
             m_Listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            m_Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_Listeners.Clear();
-        }
-
         public void Invoke()
         {
             foreach (UnityAction listener in m_Listeners.ToArray())
@@ -40,29 +30,9 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEvent<T0>
     {
-        private readonly List<UnityAction<T0>> m_Listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            m_Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            m_Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_Listeners.Clear();
-        }
-
+        // Nothing listens to it here.
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> listener in m_Listeners.ToArray())
-            {
-                listener(arg0);
-            }
         }
     }
 }

@@ -28,12 +28,6 @@ namespace UnityEngine
             set { m_Extents = value * 0.5f; }
         }
 
-        public Vector3 extents
-        {
-            get { return m_Extents; }
-            set { m_Extents = value; }
-        }
-
         public Vector3 min => m_Center - m_Extents;
         public Vector3 max => m_Center + m_Extents;
 
@@ -64,9 +58,6 @@ namespace UnityEngine
             m_Center = (l_Min + l_Max) * 0.5f;
             m_Extents = (l_Max - l_Min) * 0.5f;
         }
-
-        public static bool operator ==(Bounds a, Bounds b) => a.m_Center == b.m_Center && a.m_Extents == b.m_Extents;
-        public static bool operator !=(Bounds a, Bounds b) => !(a == b);
 
         public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
         public override bool Equals(object other) => other is Bounds b && Equals(b);

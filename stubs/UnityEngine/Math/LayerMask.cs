@@ -34,11 +34,6 @@ namespace UnityEngine
             return l_Mask;
         }
 
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < 32 ? s_LayerNames[layer] : "";
-        }
-
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName))

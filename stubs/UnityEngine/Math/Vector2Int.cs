@@ -18,8 +18,6 @@ namespace UnityEngine
         public static bool operator ==(Vector2Int a, Vector2Int b) => a.x == b.x && a.y == b.y;
         public static bool operator !=(Vector2Int a, Vector2Int b) => !(a == b);
 
-        public static implicit operator Vector2(Vector2Int v) => new Vector2(v.x, v.y);
-
         public bool Equals(Vector2Int other) => this == other;
         public override bool Equals(object other) => other is Vector2Int v && this == v;
         public override int GetHashCode() => HashCode.Combine(x, y);

@@ -73,7 +73,9 @@ namespace UnityEngine
         private Bounds WorldBounds(Vector3 i_Center, Vector3 i_Extents)
         {
             Transform l_Transform = transform;
-            Vector3 l_WorldExtents = Physics.TurnedExtents(l_Transform.rotation, Vector3.Scale(i_Extents, l_Transform.lossyScale));
+            Vector3 l_Extents = Vector3.Scale(i_Extents, l_Transform.lossyScale);
+            // A sphere's box does not turn with it.
+            Vector3 l_WorldExtents = this is SphereCollider ? l_Extents : Physics.TurnedExtents(l_Transform.rotation, l_Extents);
             return new Bounds(l_Transform.TransformPoint(i_Center), l_WorldExtents * 2f);
         }
     }

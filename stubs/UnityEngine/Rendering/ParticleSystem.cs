@@ -1,29 +1,12 @@
 // A stand-in for the Unity engine's rendering module, written from this project's callers.
 namespace UnityEngine
 {
-    /// Keeps what is set on it and whether it plays; emits nothing.
+    /// Keeps what is set on it; emits nothing.
     public class ParticleSystem : Component
     {
         private SkinnedMeshRenderer m_ShapeSkinnedMeshRenderer;
-        private bool m_IsPlaying;
-
-        public bool isPlaying => m_IsPlaying;
 
         public ShapeModule shape => new ShapeModule(this);
-
-        public void Play()
-        {
-            m_IsPlaying = true;
-        }
-
-        public void Stop()
-        {
-            m_IsPlaying = false;
-        }
-
-        public void Clear()
-        {
-        }
 
         /// A view on the system's emission shape: what is set goes to the system.
         public struct ShapeModule

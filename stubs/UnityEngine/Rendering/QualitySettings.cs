@@ -9,8 +9,6 @@ namespace UnityEngine
 
         public static int vSyncCount { get; set; } = 1;
 
-        public static string[] names => (string[])s_Names.Clone();
-
         public static int GetQualityLevel()
         {
             return s_Level;

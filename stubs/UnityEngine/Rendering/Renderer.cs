@@ -89,17 +89,5 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-        [SerializeField] private bool m_Emitting = true;
-
-        public bool emitting
-        {
-            get { return m_Emitting; }
-            set { m_Emitting = value; }
-        }
-
-        /// Drops the trail drawn so far: there is none to drop.
-        public void Clear()
-        {
-        }
     }
 }

@@ -3,12 +3,9 @@ namespace UnityEngine
 {
     public class ShaderVariantCollection : Object
     {
-        public bool isWarmedUp { get; private set; }
-
         /// Compiles the shaders ahead: there are none here.
         public void WarmUp()
         {
-            isWarmedUp = true;
         }
     }
 }

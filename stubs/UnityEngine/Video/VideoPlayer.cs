@@ -15,7 +15,6 @@ namespace UnityEngine.Video
         private bool m_IsPreparing;
         private bool m_IsPrepared;
         private bool m_IsPlaying;
-        private bool m_IsPaused;
         private double m_Time;
 
         public event EventHandler prepareCompleted;
@@ -30,7 +29,7 @@ namespace UnityEngine.Video
                 {
                     return;
                 }
-                bool wasPlaying = m_IsPlaying || m_IsPaused;
+                bool wasPlaying = m_IsPlaying;
                 Stop();
                 m_Clip = value;
                 if (wasPlaying || (m_PlayOnAwake && isActiveAndEnabled))
@@ -44,27 +43,6 @@ namespace UnityEngine.Video
         {
             get { return m_PlaybackSpeed; }
             set { m_PlaybackSpeed = value; }
-        }
-
-        public bool isPrepared
-        {
-            get { return m_IsPrepared; }
-        }
-
-        public bool isPlaying
-        {
-            get { return m_IsPlaying; }
-        }
-
-        public double time
-        {
-            get { return m_Time; }
-            set { m_Time = value; }
-        }
-
-        public long frame
-        {
-            get { return m_Clip == null ? 0 : (long)(m_Time * m_Clip.frameRate); }
         }
 
         public void Prepare()
@@ -83,18 +61,6 @@ namespace UnityEngine.Video
             }
             Prepare();
             m_IsPlaying = true;
-            m_IsPaused = false;
-        }
-
-        public void Pause()
-        {
-            if (m_Clip == null)
-            {
-                return;
-            }
-            Prepare();
-            m_IsPlaying = false;
-            m_IsPaused = true;
         }
 
         public void Stop()
@@ -102,7 +68,6 @@ namespace UnityEngine.Video
             m_IsPreparing = false;
             m_IsPrepared = false;
             m_IsPlaying = false;
-            m_IsPaused = false;
             m_Time = 0.0;
         }
 
