@@ -16,7 +16,13 @@ namespace Game.Tests
         private static readonly string[] ACCEPT = Press(0, "Action", 1);
         // At the main menu, a button pressed there first.
         private static readonly string[] TO_MENU = Steps(TO_MAIN_MENU, ACCEPT);
-        private static readonly string[] TO_SHOP = { "click MainMenuWindow Extras", "wait 1", "click MainMenuWindow AchievementsSubMenu", "wait 1", "click MainMenuWindow Shop", "wait 3" };
+        private static readonly string[] TO_SHOP = ToProgression("Shop");
+
+        // At the main menu: Extras, Progression, then that page's button.
+        private static string[] ToProgression(string i_Button)
+        {
+            return new[] { "click MainMenuWindow Extras", "wait 1", "click MainMenuWindow AchievementsSubMenu", "wait 1", "click MainMenuWindow " + i_Button, "wait 3" };
+        }
 
         // One human on each side: any game but a draw is won by one of them; after a draw, a rematch.
         private static string WinAQuickGame(HostRun i_Run)
@@ -136,7 +142,7 @@ namespace Game.Tests
             using (HostRun run = new HostRun(save))
             {
                 run.Do(TO_MENU);
-                string general = run.Do("click MainMenuWindow Extras", "wait 1", "click MainMenuWindow AchievementsSubMenu", "wait 1", "click MainMenuWindow Achievements", "wait 3", "look");
+                string general = run.Do(Steps(ToProgression("Achievements"), new[] { "look" }));
                 Assert.Contains("window opened: AchievementsWindow", general);
                 Assert.Contains("text: General achievements", general);
                 Assert.Contains("text: Quick winner", general);
@@ -169,7 +175,7 @@ namespace Game.Tests
             using (HostRun run = new HostRun(save))
             {
                 run.Do(TO_MENU);
-                string content = run.Do("click MainMenuWindow Extras", "wait 1", "click MainMenuWindow AchievementsSubMenu", "wait 1", "click MainMenuWindow Content", "wait 3", "look");
+                string content = run.Do(Steps(ToProgression("Content"), new[] { "look" }));
                 Assert.Contains("window opened: AchievementsUnlockedContentWindow", content);
                 Assert.Contains("text: Points limit unlocked for DODGEBALL!", content);
                 Assert.Contains("text: 1:02", content);
@@ -292,7 +298,7 @@ namespace Game.Tests
             using (HostRun run = new HostRun(save))
             {
                 run.Do(TO_MENU);
-                string achievements = run.Do("click MainMenuWindow Extras", "wait 1", "click MainMenuWindow AchievementsSubMenu", "wait 1", "click MainMenuWindow Achievements", "wait 3", "look");
+                string achievements = run.Do(Steps(ToProgression("Achievements"), new[] { "look" }));
                 Assert.Contains("text: Quick winner", achievements);
                 Assert.Contains("text: 4/14", achievements);
                 Assert.Contains("text: 1200", achievements);
