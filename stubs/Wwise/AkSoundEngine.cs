@@ -5,15 +5,14 @@ using UnityEngine;
 public enum AKRESULT
 {
     AK_Success = 1,
-    AK_Fail = 2,
 }
 
-// Plays nothing: keeps the banks loaded and the global RTPC values set in AkStandIn.
+// Plays nothing: keeps the global RTPC values set in AkStandIn.
 public static class AkSoundEngine
 {
     public static uint PostEvent(string in_pszEventName, GameObject in_gameObjectID)
     {
-        return AkStandIn.Post();
+        return AkStandIn.NewID();
     }
 
     public static AKRESULT StopPlayingID(uint in_playingID)
@@ -40,13 +39,13 @@ public static class AkSoundEngine
 
     public static AKRESULT LoadBank(string in_pszString, out uint out_bankID)
     {
-        out_bankID = AkStandIn.LoadBank(in_pszString);
+        out_bankID = AkStandIn.NewID();
         return AKRESULT.AK_Success;
     }
 
     public static AKRESULT UnloadBank(string in_pszString, IntPtr in_pInMemoryBankPtr)
     {
-        return AkStandIn.UnloadBank(in_pszString) ? AKRESULT.AK_Success : AKRESULT.AK_Fail;
+        return AKRESULT.AK_Success;
     }
 
     public static AKRESULT Suspend(bool in_bRenderAnyway = false)

@@ -5,10 +5,8 @@ using UnityEngine;
 // Stand-in only, not part of Wwise: what AkSoundEngine was told, for the host and the tests to read.
 public static class AkStandIn
 {
-    private static readonly Dictionary<string, uint> s_LoadedBanks = new Dictionary<string, uint>();
     private static readonly Dictionary<string, float> s_GlobalRTPCs = new Dictionary<string, float>();
-    private static uint s_LastPlayingID;
-    private static uint s_LastBankID;
+    private static uint s_LastID;
 
     // The global value, else null when never set.
     public static float? GetRTPC(string i_Name)
@@ -21,9 +19,10 @@ public static class AkStandIn
         return null;
     }
 
-    internal static uint Post()
+    // A new playing or bank ID.
+    internal static uint NewID()
     {
-        return ++s_LastPlayingID;
+        return ++s_LastID;
     }
 
     // A value set on an object is not kept: only the global ones are read.
@@ -33,21 +32,5 @@ public static class AkStandIn
         {
             s_GlobalRTPCs[i_Name] = i_Value;
         }
-    }
-
-    internal static uint LoadBank(string i_Name)
-    {
-        uint bankID;
-        if (!s_LoadedBanks.TryGetValue(i_Name, out bankID))
-        {
-            bankID = ++s_LastBankID;
-            s_LoadedBanks.Add(i_Name, bankID);
-        }
-        return bankID;
-    }
-
-    internal static bool UnloadBank(string i_Name)
-    {
-        return s_LoadedBanks.Remove(i_Name);
     }
 }
