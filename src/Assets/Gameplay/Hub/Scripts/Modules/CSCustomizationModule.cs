@@ -92,7 +92,7 @@ public class CSCustomizationModule
 
     private void OnSetNeedChange(bool i_Increase, int i_PlayerID, int i_Current)
     {
-        if (m_AvailableSets.Contains(i_Current))
+        if (i_Current == -1 || m_AvailableSets.Contains(i_Current))
         {
             i_Current = GetNextSet(i_Increase, i_Current);
             m_OnSetChanged?.Invoke(i_PlayerID, i_Current);
