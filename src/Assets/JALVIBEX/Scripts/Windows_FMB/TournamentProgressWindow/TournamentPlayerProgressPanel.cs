@@ -151,7 +151,7 @@ public class TournamentPlayerProgressPanel : MonoBehaviour
         float minHeight = i_TotalPoints <= 0 ? 0 : REAL_MIN_HEIGHT;
         m_MeterFullHeight = Mathf.Clamp(m_MeterFullHeight, minHeight, MAX_HEIGHT);
 
-        float percentageOfpreviousHeight = (float)(i_Gains + i_MVPGains) / (float)i_TotalPoints;
+        float percentageOfpreviousHeight = i_TotalPoints == 0 ? 0f : (float)(i_Gains + i_MVPGains) / (float)i_TotalPoints;
         float heightGained = percentageOfpreviousHeight * m_MeterFullHeight;
         m_MeterBaseHeight = m_MeterFullHeight - heightGained;
         m_MeterBaseHeight = Mathf.Clamp(m_MeterBaseHeight, minHeight, MAX_HEIGHT);
