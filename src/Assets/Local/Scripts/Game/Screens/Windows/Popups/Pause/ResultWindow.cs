@@ -219,15 +219,13 @@ public class ResultWindow : BaseWindow
         //Get Character Renderers
         Renderer[] targetRenderers = characterGO.GetComponentsInChildren<Renderer>();
 
-        int counter = 0;
         for (int i = 0; i < sourceRenderers.Length; i++)
         {
             if (sourceRenderers[i] is MeshRenderer || sourceRenderers[i] is SkinnedMeshRenderer)
             {
                 if (targetRenderers.Any(x => x.name.Equals(sourceRenderers[i].name)))
                 {
-                    targetRenderers[counter].sharedMaterials = sourceRenderers[i].sharedMaterials;
-                    counter++;
+                    targetRenderers.First(x => x.name.Equals(sourceRenderers[i].name)).sharedMaterials = sourceRenderers[i].sharedMaterials;
                 }
             }
         }
