@@ -42,6 +42,7 @@ public class BaseEnvironment : MonoBehaviour, IDestructable
     private float m_BendTimer = 0f;
 
     private int m_PhotonViewID = -1;
+    private int m_InitRigidbodyCount = 0;
 
     private Vector3 m_InitialUp = Vector3.zero;
     private Quaternion m_InitialRotation = Quaternion.identity;
@@ -368,7 +369,7 @@ public class BaseEnvironment : MonoBehaviour, IDestructable
         Random.State t_PreviousState = Random.state;
         if (OnlineManager.IsConnected)
         {
-            Random.InitState(m_PhotonViewID);
+            Random.InitState(m_PhotonViewID + m_InitRigidbodyCount++);
         }
 
         bool t_BallHit = (GameModeManager.CurrentGameMode == GameMode.SnowBallFight || GameModeManager.CurrentGameMode == GameMode.Hockey) && i_Rigidbody.tag.Equals(ProjectUtils.SNOWBALL_TAG);
