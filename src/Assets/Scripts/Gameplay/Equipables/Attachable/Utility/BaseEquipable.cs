@@ -236,7 +236,7 @@ public abstract class BaseEquipable : MonoBehaviour
             m_Animator.enabled = false;
 
             Quaternion t_Quaternion = transform.rotation;
-            t_Quaternion.eulerAngles = new Vector3(0f, 0f, t_Quaternion.z);
+            t_Quaternion.eulerAngles = new Vector3(0f, 0f, t_Quaternion.eulerAngles.z);
             transform.rotation = t_Quaternion;
         }
     }
