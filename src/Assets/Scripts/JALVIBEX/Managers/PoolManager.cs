@@ -14,6 +14,11 @@ public class PoolInfo : MonoBehaviour
     public List<PrefabPoolOption> m_PrefabPoolOptions = new List<PrefabPoolOption>();
 
     /// <summary>
+    /// Names of the pools this PoolInfo created itself.
+    /// </summary>
+    private readonly List<string> m_CreatedPools = new List<string>();
+
+    /// <summary>
     /// Creates a pool for each object this PoolInfo contains a reference to.
     /// </summary>
     private void Start()
@@ -28,6 +33,7 @@ public class PoolInfo : MonoBehaviour
                     if (!PoolManager.Instance.ContainsObject(m_PrefabPoolOptions[i].PrefabName))
                     {
                         PoolManager.Instance.CreatePool(assetBundle, m_PrefabPoolOptions[i], i, true);
+                        m_CreatedPools.Add(m_PrefabPoolOptions[i].PrefabName);
                     }
                 }
                 else
@@ -40,7 +46,7 @@ public class PoolInfo : MonoBehaviour
     }
 
     /// <summary>
-    /// Deletes all the pools added.
+    /// Deletes all the pools this PoolInfo created.
     /// </summary>
     private void OnDestroy()
     {
@@ -48,7 +54,7 @@ public class PoolInfo : MonoBehaviour
         {
             for (int i = 0; i < m_PrefabPoolOptions.Count; i++)
             {
-                if (!string.IsNullOrEmpty(m_PrefabPoolOptions[i].PrefabName))
+                if (!string.IsNullOrEmpty(m_PrefabPoolOptions[i].PrefabName) && m_CreatedPools.Contains(m_PrefabPoolOptions[i].PrefabName))
                 {
                     PoolManager.Instance.DeletePool(m_PrefabPoolOptions[i].PrefabName);
                 }
