@@ -45,7 +45,10 @@ public class FXMover : MonoBehaviour
             float finalValue = m_SpeedCurve == null ? m_LerpValue : m_SpeedCurve.Evaluate(m_LerpValue);
 
             Vector3 newPos = Vector3.Lerp(m_InitialPos, m_TargetPos, finalValue);
-            newPos += m_Normal * m_MoveCurve.Evaluate(finalValue) * m_MoveCurveMultiplier;
+            if (m_MoveCurve != null)
+            {
+                newPos += m_Normal * m_MoveCurve.Evaluate(finalValue) * m_MoveCurveMultiplier;
+            }
 
             transform.position = newPos;
 
