@@ -301,7 +301,7 @@ public class Aspire : MonoBehaviourPun
 
         var stuckable = m_StuckObject.GetComponent<IStuckable>();
 
-        if (stuckable.IsPickable)
+        if (stuckable == null || stuckable.IsPickable)
         {
             if (stuckable != null)
             {
