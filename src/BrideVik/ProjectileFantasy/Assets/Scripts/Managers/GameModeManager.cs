@@ -207,16 +207,12 @@ public class GameModeManager : Singleton<GameModeManager>
 			}
 
 			int randomIndex = JALVIBEXUtils.Random(i_Indices);
-			if(m_PreviousDemo == randomIndex)
+			if(m_PreviousDemo == randomIndex && i_Indices.Count > 1)
 			{
-				if(randomIndex == 0)
-				{
-					randomIndex ++;
-				}
-				else
-				{
-					randomIndex --;
-				}
+				int drawnIndex = randomIndex;
+				i_Indices.Remove(drawnIndex);
+				randomIndex = JALVIBEXUtils.Random(i_Indices);
+				i_Indices.Add(drawnIndex);
 			}
 			gameMode 		= (GameMode)randomIndex;
 
