@@ -384,7 +384,7 @@ public class GeneralOptionsManager : Singleton<GeneralOptionsManager>
 
 		m_ChangingMonitor = false;
 
-		while(true)
+		while(m_SaveData.m_Monitor == i_Target)
 		{
 			Camera[] cams = FindObjectsOfType<Camera>();
 			for(int i = 0 ; i < cams.Length; i++)
