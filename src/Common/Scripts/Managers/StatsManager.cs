@@ -189,12 +189,20 @@ public class StatsManager : SceneSingleton<StatsManager>
                             {
                                 m_BlueTeamMVP = MVP;
                             }
+                            else
+                            {
+                                MVP = -1;
+                            }
                         }
                         else
                         {
                             if (!i_CheckIfWin || (i_CheckIfWin && (!TeamScoreManager.Instance.IsDraw() && TeamScoreManager.Instance.WinningTeam == TeamID.Red)))
                             {
                                 m_RedTeamMVP = MVP;
+                            }
+                            else
+                            {
+                                MVP = -1;
                             }
                         }
                     }
