@@ -2857,6 +2857,7 @@ public class OnlineManager : Singleton<OnlineManager>, ILobbyCallbacks
     public override void OnJoinedLobby()
     {
         base.OnJoinedLobby();
+        m_InitialRoomsList.Clear();
         ChangeState(State.Lobby);
     }
 
@@ -2869,8 +2870,26 @@ public class OnlineManager : Singleton<OnlineManager>, ILobbyCallbacks
     {
         base.OnRoomListUpdate(i_RoomList);
         
-        m_InitialRoomsList = new List<RoomInfo>(i_RoomList);
-        m_RoomsList = new List<RoomInfo>(i_RoomList);
+        foreach (RoomInfo info in i_RoomList)
+        {
+            int index = m_InitialRoomsList.FindIndex((room) => { return room.Name.Equals(info.Name); });
+            if (info.RemovedFromList)
+            {
+                if (index != -1)
+                {
+                    m_InitialRoomsList.RemoveAt(index);
+                }
+            }
+            else if (index != -1)
+            {
+                m_InitialRoomsList[index] = info;
+            }
+            else
+            {
+                m_InitialRoomsList.Add(info);
+            }
+        }
+        m_RoomsList = new List<RoomInfo>(m_InitialRoomsList);
     }
 
     public override void OnLobbyStatisticsUpdate(List<TypedLobbyInfo> i_LobbyStatistics)
