@@ -264,7 +264,7 @@ public class Dodgeball : GenericBall, IStuckable
 
     private IEnumerator DelayExplode(bool i_CheckExplosion = true)
     {
-        m_BlowUpTimer = TOUCHED_TIME_DELAY;
+        m_BlowUpTimer = CHAINED_EXPLOSION_DELAY + TOUCHED_TIME_DELAY;
         
         m_Animator.CrossFade(IMMINENT_LAST_STATE, 0f, 0, 0f);
 
