@@ -37,7 +37,9 @@ public class ForceZone : MonoBehaviourPun
 			m_Width = i_Copy.m_Width;
 			m_Distance = i_Copy.m_Distance;
 			m_NormalizedThreshold = i_Copy.m_NormalizedThreshold;
+			m_CanStun = i_Copy.m_CanStun;
 			m_LockDirection = i_Copy.m_LockDirection;
+			m_RelativeToTarget = i_Copy.m_RelativeToTarget;
 			m_UseForwardOnly = i_Copy.m_UseForwardOnly;
 			m_Direction = i_Copy.m_Direction;
 			m_IsPlayerZone = i_Copy.m_IsPlayerZone;
