@@ -39,7 +39,7 @@ public class PlayerManager : Singleton<PlayerManager>
             }
             else
             {
-                return OnlineManager.TotalPlayers;
+                return m_Participants - OnlineManager.TotalPlayers;
             }
         }
     }
