@@ -153,6 +153,7 @@ public static class DelayedInput
 			private bool m_IsButton;
 			private int m_ControllerID;
 			private string m_Name;
+			private int m_LastQueueFrame = -1;
 
 			public InputInfo(bool i_IsButton, int i_ControllerID, string i_Name)
 			{
@@ -199,8 +200,9 @@ public static class DelayedInput
 
 			public void Queue()
 			{
-				if(m_Delays.Count < MAX_QUEUE)
+				if(m_Delays.Count < MAX_QUEUE && m_LastQueueFrame != Time.frameCount)
 				{
+					m_LastQueueFrame = Time.frameCount;
 					if (m_IsButton)
 					{
 						m_Delays.Add(new DelayInfo(m_CurrentDelay, InputHelper.GetButtonDown(m_ControllerID, m_Name), InputHelper.GetButtonUp(m_ControllerID, m_Name), InputHelper.GetButton(m_ControllerID, m_Name), 0));
