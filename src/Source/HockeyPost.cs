@@ -39,7 +39,7 @@ public class HockeyPost : MonoBehaviour
             float maxVelocity = 300f;   // Speed value when the post hit has the maximum intensity
             float normalizedValue = JALVIBEXUtils.ClampedScale(i_Collision.relativeVelocity.sqrMagnitude, minVelocity, maxVelocity, 0f, 1f);
 
-            WwiseManager.SetRTPC(isHockey ? RTPCID.object_hit_post_Hockey_Intensity : RTPCID.object_hit_post_SnowballFight_Intensity, normalizedValue, gameObject: i_Collision.gameObject);
+            WwiseManager.SetRTPC(isHockey ? RTPCID.object_hit_post_Hockey_Intensity : RTPCID.object_hit_post_SnowballFight_Intensity, normalizedValue, gameObject: gameObject);
             WwiseManager.Play(isHockey ? SoundID.global_object_hockey_post_play : SoundID.global_object_snowballfight_post_play, gameObject);
         }
     }
