@@ -436,6 +436,11 @@ public class TournamentWindow : BaseNavigationWindow
     {
         bool isGoingToParticipants = m_CurrentPage == (int)Page.Settings;
 
+        if (m_LastOption >= 0)
+        {
+            SetOptionTrigger(m_LastOption, UNSELECTED_HASH);
+            ShowAdvSettingsDescription(m_LastOption, false);
+        }
         m_LastOption = -1;
 
         base.DecrementPage();
