@@ -60,15 +60,11 @@ public class TrophyManager : SceneSingleton<TrophyManager>
         int previousTrophyPlayer = m_PlayerTrophy;
         m_PlayerTrophy = i_Player.PlayerID;
         
-        if (m_PlayerTrophy != -1)
-        {
-            m_ThunderSpawnTimer = Random.Range(m_MinThunderSpawn, m_MaxThunderSpawn);
-        }
-        else
+        if (previousTrophyPlayer != -1)
         {
             PlayerManager.GetPlayerGameScoreByID(previousTrophyPlayer).ResetItem();
-            m_PlayerTrophy = -1;
         }
+        m_ThunderSpawnTimer = Random.Range(m_MinThunderSpawn, m_MaxThunderSpawn);
 
 
         m_OnTrophyAvailable?.Invoke(m_PlayerTrophy == -1);
