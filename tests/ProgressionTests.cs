@@ -322,6 +322,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWinThatAddsToAnUnlockedAchievementNeitherUnlocksNorPaysItAgain()
+        {
+            string save = NewSave();
+            // A win in each mode but Marble Thief, unlocked all the same
+            SeedCoins(save, 0, Achievement("General_WinEachMode", true, (1 << 6) - 1 - (1 << (int)GameMode.Collector)));
+
+            using (HostRun run = new HostRun(save))
+            {
+                // Marble Thief against three hard CPU, everyone held still and the human ahead
+                run.Do(ToMatch(1, COLLECTOR, false, 1));
+                Type players = run.GameType("PlayerManager");
+                players.GetMethod("LockPlayers").Invoke(null, new object[] { true });
+                object human = ((System.Collections.IList)players.GetProperty("MenuPlayerInfos").GetValue(null))[0];
+                object scores = run.GameType("ScoreManager").GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
+                scores.GetType().GetMethod("AddScore").Invoke(scores, new[] { human.GetType().GetProperty("PlayerID").GetValue(human), 20, false });
+
+                string match = run.Do("wait 70");
+                Assert.Contains("Achievement Unlocked: General_WinQuickGame", match);
+                Assert.DoesNotContain("Achievement Unlocked: General_WinEachMode", match);
+                Assert.DoesNotContain("[Exception]", run.Transcript);
+            }
+        }
+
+        [Fact]
         public void RewardsAreKeptInTheOrderTheyAreEarnedAndShownOneAfterTheOther()
         {
             string save = NewSave();

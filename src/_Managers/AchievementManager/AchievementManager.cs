@@ -400,7 +400,7 @@ public class AchievementManager : Singleton<AchievementManager>
 				i_SaveInfo.m_Current = num;
 				float current = (infoByID.IsBitwise ? ((float)i_SaveInfo.CurrentBitwise()) : i_SaveInfo.m_Current);
 				SteamUserStats.SetStat(i_SaveInfo.m_ID, (int)current);
-				if (current >= infoByID.Target)
+				if (current >= infoByID.Target && !i_SaveInfo.m_IsUnlocked)
 				{
 					OnAchievementUnlocked(i_SaveInfo, infoByID.Coins);
 				}
