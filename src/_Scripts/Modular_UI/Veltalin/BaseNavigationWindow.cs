@@ -255,9 +255,9 @@ public abstract class BaseNavigationWindow : BaseWindow
 
         if (CurrentSelectable != null)
         {
-            if(CurrentSelectable.interactable)
+            if(CurrentSelectable.interactable && CurrentSelectable is Button button)
             {
-                (CurrentSelectable as Button).onClick.Invoke();
+                button.onClick.Invoke();
                 if(i_PlaySound)
                     PlayAcceptSound();
             }
