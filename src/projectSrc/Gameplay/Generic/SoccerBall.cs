@@ -156,10 +156,12 @@ public class SoccerBall : GenericBall
             m_SaveCheckTimer -= Time.deltaTime;
         }
 
+#if UNITY_EDITOR
         if (UnityEngine.Input.GetKeyDown(KeyCode.A))
         {
             m_Rigidbody.velocity = Vector3.left * 30f;
         }
+#endif
     }
 
     private void OnDestroy()
