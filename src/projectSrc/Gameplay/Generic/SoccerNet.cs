@@ -47,7 +47,11 @@ public class SoccerNet : MonoBehaviour
 		for (int index = m_BallsInZone.Count - 1; index >= 0; index--)
 		{
 			SoccerBall ball = m_BallsInZone[index];
-			if (IsBallInNet(ball))
+			if (ball == null)
+			{
+				m_BallsInZone.RemoveAt(index);
+			}
+			else if (IsBallInNet(ball))
 			{
 				SoccerLevelManager.Instance.BallInNet(m_TeamID, ball);
 				m_BallsInZone.RemoveAt(index);
@@ -84,6 +88,7 @@ public class SoccerNet : MonoBehaviour
 		if (i_Ball == null)
 		{
 			Debug.LogError("***Ball Is Null!!!");
+			return false;
 		}
 
 		var vertices = i_Ball.Vertices;
