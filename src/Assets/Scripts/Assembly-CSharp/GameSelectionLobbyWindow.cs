@@ -29,7 +29,7 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 		{
 			SettingsManager.SetGameRules(SettingsManager.GameRules.Time);
 			SettingsManager.SetGameTime(120f);
-			this.m_OptionInfos[2].m_TitleLabels.Localize(LocID.Setting_Time, Array.Empty<string>());
+			this.m_OptionInfos[(int)GameSelectionLobbyWindow.Option.Time].m_TitleLabels.Localize(LocID.Setting_Time, Array.Empty<string>());
 		}
 		this.m_GameVideoPlayer.prepareCompleted += new VideoPlayer.EventHandler(this.OnVideoPrepared);
 	}
@@ -77,15 +77,15 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 	private void Init()
 	{
 		this.m_SelectedOption = 0;
-		if (GameSelectionLobbyWindow.m_CurrentGSPage != 0)
+		if (GameSelectionLobbyWindow.m_CurrentGSPage != (int)GameSelectionLobbyWindow.GSState.GameSelect)
 		{
 			this.m_FirstSelected = null;
-			GameSelectionLobbyWindow.m_CurrentGSPage = 1;
-			this.m_CurrentLocalPage = 1;
-			this.m_CurrentPage = 1;
+			GameSelectionLobbyWindow.m_CurrentGSPage = (int)GameSelectionLobbyWindow.GSState.Settings;
+			this.m_CurrentLocalPage = (int)GameSelectionLobbyWindow.GSState.Settings;
+			this.m_CurrentPage = (int)GameSelectionLobbyWindow.GSState.Settings;
 			this.m_SelectedOption = (Singleton<GameModeManager>.Instance.IsGameModeEnabled(GameModeManager.CurrentGameMode) ? 1 : 2);
 			this.m_GameSelectAnimator.SetBool(this.m_SettingsHash, true);
-			this.m_GameSelectAnimator.CrossFade("PNL_GameSelectFlow_IdleSettings", 0f, 0, 0f);
+			this.m_GameSelectAnimator.CrossFade(GameSelectionLobbyWindow.SETTINGS_STATE, 0f, 0, 0f);
 			if (OnlineManager.IsMaster)
 			{
 				base.SetSelectedGameObject(this.m_SettingsFirstSelected, 0.25f);
@@ -160,10 +160,10 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 
 	public static void ResetPage()
 	{
-		if (GameSelectionLobbyWindow.m_CurrentGSPage != 0)
+		if (GameSelectionLobbyWindow.m_CurrentGSPage != (int)GameSelectionLobbyWindow.GSState.GameSelect)
 		{
-			OnlineManager.SetTournamentPage(0);
-			GameSelectionLobbyWindow.m_CurrentGSPage = 0;
+			OnlineManager.SetTournamentPage((int)GameSelectionLobbyWindow.GSState.GameSelect);
+			GameSelectionLobbyWindow.m_CurrentGSPage = (int)GameSelectionLobbyWindow.GSState.GameSelect;
 		}
 	}
 
@@ -212,9 +212,9 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 		if (this.m_LastOption != -1)
 		{
 			this.m_OptionInfos[this.m_LastOption].m_Animator.SetTrigger(BaseNavigationWindow.UNSELECTED_HASH);
-			if (this.m_LastOption >= 5)
+			if (this.m_LastOption >= (int)GameSelectionLobbyWindow.AdvSettings.ChaosMode)
 			{
-				int i = this.m_LastOption - 5;
+				int i = this.m_LastOption - (int)GameSelectionLobbyWindow.AdvSettings.ChaosMode;
 				if (i >= 0)
 				{
 					this.m_AdvSettingsInfos[i].m_DescriptionGO.SetActive(false);
@@ -222,12 +222,12 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 			}
 		}
 		this.m_OptionInfos[this.m_CurrentOption].m_Animator.SetTrigger(BaseNavigationWindow.SELECTED_HASH);
-		if (this.m_CurrentOption >= 5)
+		if (this.m_CurrentOption >= (int)GameSelectionLobbyWindow.AdvSettings.ChaosMode)
 		{
-			int i2 = this.m_CurrentOption - 5;
-			if (i2 >= 0)
+			int i = this.m_CurrentOption - (int)GameSelectionLobbyWindow.AdvSettings.ChaosMode;
+			if (i >= 0)
 			{
-				this.m_AdvSettingsInfos[i2].m_DescriptionGO.SetActive(true);
+				this.m_AdvSettingsInfos[i].m_DescriptionGO.SetActive(true);
 			}
 		}
 		this.m_LastOption = this.m_CurrentOption;
@@ -235,7 +235,7 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 
 	private void ChangeOptionValue(GameSelectionLobbyWindow.Option i_Option, bool i_Increase)
 	{
-		bool flag = true;
+		bool updateSound = true;
 		switch (i_Option)
 		{
 		case GameSelectionLobbyWindow.Option.GameSelection:
@@ -267,7 +267,7 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 			}
 			else
 			{
-				flag = false;
+				updateSound = false;
 			}
 			break;
 		case GameSelectionLobbyWindow.Option.GameType:
@@ -276,7 +276,7 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 			{
 			case SettingsManager.GameRules.Time:
 				SettingsManager.SetGameTime(120f);
-				this.m_OptionInfos[2].m_TitleLabels.Localize(LocID.Setting_Time, Array.Empty<string>());
+				this.m_OptionInfos[(int)GameSelectionLobbyWindow.Option.Time].m_TitleLabels.Localize(LocID.Setting_Time, Array.Empty<string>());
 				if (OnlineManager.IsMaster)
 				{
 					OnlineManager.SetRoomProperty("t", SettingsManager.GameTimeOption);
@@ -284,7 +284,7 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 				break;
 			case SettingsManager.GameRules.Points:
 				SettingsManager.SetInitialFirstTo();
-				this.m_OptionInfos[2].m_TitleLabels.Localize(LocID.Setting_GameRules_Points, Array.Empty<string>());
+				this.m_OptionInfos[(int)GameSelectionLobbyWindow.Option.Time].m_TitleLabels.Localize(LocID.Setting_GameRules_Points, Array.Empty<string>());
 				if (OnlineManager.IsMaster)
 				{
 					OnlineManager.SetRoomProperty("stk", (byte)SettingsManager.TargetStock);
@@ -292,7 +292,7 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 				break;
 			case SettingsManager.GameRules.Random:
 				SettingsManager.SetInitialLength();
-				this.m_OptionInfos[2].m_TitleLabels.Localize(LocID.Setting_GameLength, Array.Empty<string>());
+				this.m_OptionInfos[(int)GameSelectionLobbyWindow.Option.Time].m_TitleLabels.Localize(LocID.Setting_GameLength, Array.Empty<string>());
 				if (OnlineManager.IsMaster)
 				{
 					OnlineManager.SetRoomProperty("gl", (byte)SettingsManager.GetGameLength);
@@ -331,12 +331,12 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 			}
 			else
 			{
-				float num = SettingsManager.GameTimeOption;
-				num = (i_Increase ? (num + 30f) : (num - 30f));
-				SettingsManager.SetGameTime(num);
+				float gameTime = SettingsManager.GameTimeOption;
+				gameTime = (i_Increase ? (gameTime + 30f) : (gameTime - 30f));
+				SettingsManager.SetGameTime(gameTime);
 				if (OnlineManager.IsMaster)
 				{
-					OnlineManager.SetRoomProperty("t", num);
+					OnlineManager.SetRoomProperty("t", gameTime);
 				}
 			}
 			break;
@@ -377,9 +377,9 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 			}
 			break;
 		}
-		if (flag)
+		if (updateSound)
 		{
-			WwiseManager.Play((GameSelectionLobbyWindow.m_CurrentGSPage == 1) ? SoundID.ui_menu_settings_value_change : SoundID.ui_menu_value_change, null);
+			WwiseManager.Play((GameSelectionLobbyWindow.m_CurrentGSPage == (int)GameSelectionLobbyWindow.GSState.Settings) ? SoundID.ui_menu_settings_value_change : SoundID.ui_menu_value_change, null);
 			this.m_OptionInfos[(int)i_Option].m_Animator.SetTrigger(i_Increase ? BaseNavigationWindow.RIGHT_HASH : BaseNavigationWindow.LEFT_HASH);
 			this.UpdateLabels();
 		}
@@ -461,13 +461,13 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 				switch (displayedGameType)
 				{
 				case SettingsManager.GameRules.Time:
-					this.m_OptionInfos[2].m_TitleLabels.Localize(LocID.Setting_Time, Array.Empty<string>());
+					this.m_OptionInfos[(int)GameSelectionLobbyWindow.Option.Time].m_TitleLabels.Localize(LocID.Setting_Time, Array.Empty<string>());
 					break;
 				case SettingsManager.GameRules.Points:
-					this.m_OptionInfos[2].m_TitleLabels.Localize(LocID.Setting_GameRules_Points, Array.Empty<string>());
+					this.m_OptionInfos[(int)GameSelectionLobbyWindow.Option.Time].m_TitleLabels.Localize(LocID.Setting_GameRules_Points, Array.Empty<string>());
 					break;
 				case SettingsManager.GameRules.Random:
-					this.m_OptionInfos[2].m_TitleLabels.Localize(LocID.Setting_GameLength, Array.Empty<string>());
+					this.m_OptionInfos[(int)GameSelectionLobbyWindow.Option.Time].m_TitleLabels.Localize(LocID.Setting_GameLength, Array.Empty<string>());
 					break;
 				}
 				switch (displayedGameType)
@@ -490,32 +490,32 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 			case GameSelectionLobbyWindow.Option.CPU:
 			{
 				text = PlayerManager.Participants.ToString();
-				int num = 0;
+				int nbOfPlayers = 0;
 				if (OnlineManager.IsConnected)
 				{
-					num = OnlineManager.TotalPlayers;
+					nbOfPlayers = OnlineManager.TotalPlayers;
 				}
 				else
 				{
-					num = PlayerManager.GetPlayersReadyCount();
+					nbOfPlayers = PlayerManager.GetPlayersReadyCount();
 				}
-				LocID i_LocID = (num == 1) ? LocID.Text_JoinedSinglePlayerSingular : LocID.Text_JoinedSinglePlayerMultiple;
-				string str = num.ToString() + " " + LocalizationManager.GetString(i_LocID, Array.Empty<string>());
-				int num2 = PlayerManager.Participants - num;
-				string str2 = (num2 == 0) ? "" : string.Concat(new object[]
+				LocID i_LocID = (nbOfPlayers == 1) ? LocID.Text_JoinedSinglePlayerSingular : LocID.Text_JoinedSinglePlayerMultiple;
+				string baseText = nbOfPlayers.ToString() + " " + LocalizationManager.GetString(i_LocID, Array.Empty<string>());
+				int count = PlayerManager.Participants - nbOfPlayers;
+				string plusText = (count == 0) ? "" : string.Concat(new object[]
 				{
 					" + ",
-					num2,
+					count,
 					" ",
 					LocalizationManager.GetString(LocID.UI_CPU, Array.Empty<string>())
 				});
-				LocalizationManager.LocalizeCustom(this.m_OptionInfos[i].m_AlternativeLabel, str + str2, Array.Empty<string>());
-				if ((this.m_PreviousCPU == 0 && num2 > 0) || (this.m_PreviousCPU > 0 && num2 == 0))
+				LocalizationManager.LocalizeCustom(this.m_OptionInfos[i].m_AlternativeLabel, baseText + plusText, Array.Empty<string>());
+				if ((this.m_PreviousCPU == 0 && count > 0) || (this.m_PreviousCPU > 0 && count == 0))
 				{
-					this.m_CPUDifficultyButton.interactable = (num2 > 0);
+					this.m_CPUDifficultyButton.interactable = (count > 0);
 					this.m_CPUDifficultyButton.GetComponent<Animator>().SetTrigger(this.m_CPUDifficultyButton.interactable ? BaseNavigationWindow.UNSELECTED_HASH : BaseNavigationWindow.DISABLED_HASH);
 				}
-				this.m_PreviousCPU = num2;
+				this.m_PreviousCPU = count;
 				break;
 			}
 			case GameSelectionLobbyWindow.Option.CPUDifficulty:
@@ -548,11 +548,11 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 	{
 		if (!i_UpdateNamesOnly)
 		{
-			bool flag = OnlineManager.IsMaster;
-			this.m_HostGO.SetActive(flag);
-			this.m_ClientGO.SetActive(!flag);
-			this.m_VideoPanelAnimator.SetBool(BaseNavigationWindow.UNSELECTED_HASH, !flag);
-			if (GameSelectionLobbyWindow.m_CurrentGSPage == 1 & flag)
+			bool isMaster = OnlineManager.IsMaster;
+			this.m_HostGO.SetActive(isMaster);
+			this.m_ClientGO.SetActive(!isMaster);
+			this.m_VideoPanelAnimator.SetBool(BaseNavigationWindow.UNSELECTED_HASH, !isMaster);
+			if (GameSelectionLobbyWindow.m_CurrentGSPage == (int)GameSelectionLobbyWindow.GSState.Settings & isMaster)
 			{
 				base.SetSelectedGameObject(this.m_SettingsFirstSelected, 0.25f);
 			}
@@ -594,7 +594,7 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 		{
 			return;
 		}
-		if (GameSelectionLobbyWindow.m_CurrentGSPage == 0)
+		if (GameSelectionLobbyWindow.m_CurrentGSPage == (int)GameSelectionLobbyWindow.GSState.GameSelect)
 		{
 			if (Singleton<GameModeManager>.Instance.IsGameModeEnabled((GameMode)this.m_CurrentGameMode))
 			{
@@ -602,7 +602,7 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 				OnlineManager.SetTournamentPage(GameSelectionLobbyWindow.m_CurrentGSPage + 1);
 			}
 		}
-		else if (GameSelectionLobbyWindow.m_CurrentGSPage == 2)
+		else if (GameSelectionLobbyWindow.m_CurrentGSPage == (int)GameSelectionLobbyWindow.GSState.AdvancedSettings)
 		{
 			this.m_IsWaitingResponse = true;
 			OnlineManager.SetTournamentPage(GameSelectionLobbyWindow.m_CurrentGSPage - 1);
@@ -641,7 +641,7 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 	{
 		if (this.IsBacking)
 		{
-			GameSelectionLobbyWindow.m_CurrentGSPage = 0;
+			GameSelectionLobbyWindow.m_CurrentGSPage = (int)GameSelectionLobbyWindow.GSState.GameSelect;
 			Singleton<OnlineManager>.Instance.OnTournamentBackButton(this.m_LastBackControllerID);
 		}
 		else
@@ -661,7 +661,7 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 		{
 			if (this.m_MainControllerID == i_ControllerID)
 			{
-				if (GameSelectionLobbyWindow.m_CurrentGSPage != 0)
+				if (GameSelectionLobbyWindow.m_CurrentGSPage != (int)GameSelectionLobbyWindow.GSState.GameSelect)
 				{
 					this.m_IsWaitingResponse = true;
 					OnlineManager.SetTournamentPage(GameSelectionLobbyWindow.m_CurrentGSPage - 1);
@@ -689,19 +689,19 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 	protected override void DecrementPage()
 	{
 		this.m_LastOption = -1;
-		bool flag = this.m_CurrentPage == 1;
-		if (flag)
+		bool isGoingBackToGameSelect = this.m_CurrentPage == (int)GameSelectionLobbyWindow.GSState.Settings;
+		if (isGoingBackToGameSelect)
 		{
-			base.SetGOAtPage(0, this.m_GameSelectFirstSelected);
+			base.SetGOAtPage((int)GameSelectionLobbyWindow.GSState.GameSelect, this.m_GameSelectFirstSelected);
 		}
 		else
 		{
-			base.SetGOAtPage(1, this.SettingsFirstSelected);
+			base.SetGOAtPage((int)GameSelectionLobbyWindow.GSState.Settings, this.SettingsFirstSelected);
 			base.InitButtonsState(0.2f);
 		}
 		base.DecrementPage();
 		GameSelectionLobbyWindow.m_CurrentGSPage = this.m_CurrentPage;
-		if (flag)
+		if (isGoingBackToGameSelect)
 		{
 			this.m_SelectedOption = 0;
 			this.m_GameSelectAnimator.SetBool(this.m_SettingsHash, false);
@@ -720,25 +720,25 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 	{
 		WwiseManager.Play(SoundID.ui_menu_button_confirm, null);
 		this.m_LastOption = -1;
-		bool flag = this.m_CurrentPage == 0;
-		if (flag)
+		bool isSettingsDisplayed = this.m_CurrentPage == (int)GameSelectionLobbyWindow.GSState.GameSelect;
+		if (isSettingsDisplayed)
 		{
-			base.SetGOAtPage(1, this.SettingsFirstSelected);
+			base.SetGOAtPage((int)GameSelectionLobbyWindow.GSState.Settings, this.SettingsFirstSelected);
 		}
 		else
 		{
-			base.SetGOAtPage(2, this.m_AdvancedSettingsFirstSelected);
+			base.SetGOAtPage((int)GameSelectionLobbyWindow.GSState.AdvancedSettings, this.m_AdvancedSettingsFirstSelected);
 		}
 		base.IncrementPage();
 		GameSelectionLobbyWindow.m_CurrentGSPage = this.m_CurrentPage;
-		if (flag)
+		if (isSettingsDisplayed)
 		{
 			this.m_SelectedOption = 1;
 			this.m_GameSelectAnimator.SetBool(this.m_SettingsHash, true);
 		}
 		else
 		{
-			this.m_SelectedOption = 5;
+			this.m_SelectedOption = (int)GameSelectionLobbyWindow.AdvSettings.ChaosMode;
 			this.m_GameSelectAnimator.SetBool(this.m_AdvancedSettingsHash, true);
 		}
 		this.m_CurrentOption = this.m_SelectedOption;
