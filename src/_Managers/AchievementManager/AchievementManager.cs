@@ -141,15 +141,15 @@ public class AchievementManager : Singleton<AchievementManager>
 		{
 			get
 			{
-				int num = 0;
+				int unlockedCount = 0;
 				for (int i = 0; i < m_AchievementSaveInfos.Count; i++)
 				{
 					if (m_AchievementSaveInfos[i].m_IsUnlocked)
 					{
-						num++;
+						unlockedCount++;
 					}
 				}
-				return num;
+				return unlockedCount;
 			}
 		}
 
@@ -227,15 +227,15 @@ public class AchievementManager : Singleton<AchievementManager>
 
 		public int CurrentBitwise()
 		{
-			int num = 0;
+			int setBitCount = 0;
 			for (int i = 0; i < 32; i++)
 			{
 				if (IsBitwiseSet((int)m_Current, i))
 				{
-					num++;
+					setBitCount++;
 				}
 			}
-			return num;
+			return setBitCount;
 		}
 	}
 
@@ -321,11 +321,11 @@ public class AchievementManager : Singleton<AchievementManager>
 
 	private int GetMaxByCategory(string i_Category)
 	{
-		for (int num = m_AchievementInfos.Count - 1; num >= 0; num--)
+		for (int i = m_AchievementInfos.Count - 1; i >= 0; i--)
 		{
-			if (m_AchievementInfos[num].Category.Equals(i_Category))
+			if (m_AchievementInfos[i].Category.Equals(i_Category))
 			{
-				return num;
+				return i;
 			}
 		}
 		return -1;
@@ -393,11 +393,11 @@ public class AchievementManager : Singleton<AchievementManager>
 		Info infoByID = GetInfoByID(i_SaveInfo.m_ID);
 		if (infoByID.IsBitwise)
 		{
-			int num = (int)i_SaveInfo.m_Current;
-			if (!IsBitwiseSet(num, i_Value))
+			int bitmask = (int)i_SaveInfo.m_Current;
+			if (!IsBitwiseSet(bitmask, i_Value))
 			{
-				BitwiseSetInt(ref num, i_Value);
-				i_SaveInfo.m_Current = num;
+				BitwiseSetInt(ref bitmask, i_Value);
+				i_SaveInfo.m_Current = bitmask;
 				float current = (infoByID.IsBitwise ? ((float)i_SaveInfo.CurrentBitwise()) : i_SaveInfo.m_Current);
 				SteamUserStats.SetStat(i_SaveInfo.m_ID, (int)current);
 				if (current >= infoByID.Target && !i_SaveInfo.m_IsUnlocked)
@@ -584,57 +584,57 @@ public class AchievementManager : Singleton<AchievementManager>
 
 	private void SetupList()
 	{
-		bool flag = false;
+		bool needsSave = false;
 		if (m_SaveInfo == null)
 		{
 			m_SaveInfo = new SaveInfo();
-			flag = true;
+			needsSave = true;
 		}
 		for (int i = 0; i < m_AchievementInfos.Count; i++)
 		{
 			if (i >= m_SaveInfo.Total)
 			{
 				m_SaveInfo.Insert(new AchievementSaveInfo(i_IsUnlocked: false, m_AchievementInfos[i].m_ID, 0f));
-				flag = true;
+				needsSave = true;
 			}
-			bool flag2 = false;
+			bool hasSaveInfo = false;
 			for (int j = 0; j < m_SaveInfo.Total; j++)
 			{
 				if (m_AchievementInfos[i].m_ID.Equals(m_SaveInfo.GetSaveInfoByIndex(j).m_ID))
 				{
-					flag2 = true;
+					hasSaveInfo = true;
 					break;
 				}
 			}
-			if (!flag2)
+			if (!hasSaveInfo)
 			{
 				m_SaveInfo.Insert(new AchievementSaveInfo(i_IsUnlocked: false, m_AchievementInfos[i].m_ID, 0f));
-				flag = true;
+				needsSave = true;
 			}
 		}
 		if (m_SaveInfo.Total > m_AchievementInfos.Count)
 		{
 			int total = m_SaveInfo.Total;
-			for (int num = m_SaveInfo.Total - 1; num >= 0; num--)
+			for (int saveIndex = m_SaveInfo.Total - 1; saveIndex >= 0; saveIndex--)
 			{
-				bool flag3 = false;
+				bool stillUsed = false;
 				for (int k = 0; k < m_AchievementInfos.Count; k++)
 				{
-					if (m_AchievementInfos[k].m_ID.Equals(m_SaveInfo.GetSaveInfoByIndex(num).m_ID))
+					if (m_AchievementInfos[k].m_ID.Equals(m_SaveInfo.GetSaveInfoByIndex(saveIndex).m_ID))
 					{
-						flag3 = true;
+						stillUsed = true;
 						break;
 					}
 				}
-				if (!flag3)
+				if (!stillUsed)
 				{
-					m_SaveInfo.RemoveAt(num);
-					flag = true;
+					m_SaveInfo.RemoveAt(saveIndex);
+					needsSave = true;
 				}
 			}
 			Debug.LogError((object)("Removed Unused Achievement: Before = " + total + ", After = " + m_SaveInfo.Total + " | AchievementsCount = " + m_AchievementInfos.Count));
 		}
-		if (flag)
+		if (needsSave)
 		{
 			Save(i_Delay: false);
 		}

@@ -79,28 +79,28 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 
 	public int GetNextUnselectedColor(int i_StartIndex)
 	{
-		int num = 8;
-		int num2 = i_StartIndex;
-		while (num > 0)
+		int remainingTries = 8;
+		int colorIndex = i_StartIndex;
+		while (remainingTries > 0)
 		{
-			bool flag = false;
+			bool colorTaken = false;
 			for (int i = 0; i < m_PlayerJoins.Length; i++)
 			{
-				if (m_PlayerJoins[i].SelectedColor == num2)
+				if (m_PlayerJoins[i].SelectedColor == colorIndex)
 				{
-					num2++;
-					num2 = num2.Wrap(0, 7);
-					flag = true;
+					colorIndex++;
+					colorIndex = colorIndex.Wrap(0, 7);
+					colorTaken = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!colorTaken)
 			{
 				break;
 			}
-			num--;
+			remainingTries--;
 		}
-		return num2;
+		return colorIndex;
 	}
 
 	public ShopAlternateColorData GetColorData(int i_DataID)
@@ -139,12 +139,12 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 		for (int i = 0; i < 8; i++)
 		{
 			GameObject gameObject = ((m_WindowType != WindowType.OnlineLocalPlayers) ? m_PlayerJoinPrefab : m_PlayerJoinPrefabController);
-			PlayerJoin component = Object.Instantiate(gameObject).GetComponent<PlayerJoin>();
-			component.transform.SetParent(m_PlayerJoinContainer);
-			component.transform.localScale = Vector3.one;
-			component.StopUpdate();
-			component.Setup(i);
-			m_PlayerJoins[i] = component;
+			PlayerJoin playerJoin = Object.Instantiate(gameObject).GetComponent<PlayerJoin>();
+			playerJoin.transform.SetParent(m_PlayerJoinContainer);
+			playerJoin.transform.localScale = Vector3.one;
+			playerJoin.StopUpdate();
+			playerJoin.Setup(i);
+			m_PlayerJoins[i] = playerJoin;
 			m_PlayerJoins[i].m_OnPlayerRemove += new System.Action<int, SpawnData>(OnRemovePlayer);
 			m_PlayerJoins[i].m_OnPlayerReady += new System.Action<int, SpawnData, bool>(OnPlayerReady);
 			m_PlayerJoins[i].m_OnPlayerStart += new System.Action<int>(OnPlayerStart);
@@ -301,11 +301,11 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 							}
 							Lock(true, true, false);
 							Singleton<WindowManager>.Instance.AddWindow(WindowID.SelectSidesConfirmationPopup, -1, i_PlayForwardSound: false);
-							SelectSidesConfirmationWindow obj = (SelectSidesConfirmationWindow)Singleton<WindowManager>.Instance.GetWindow(WindowID.SelectSidesConfirmationPopup);
-							obj.Setup(m_MainControllerID);
-							obj.OverrideMessage(LocalizationManager.GetString(LocID.UI_SureYouWantToQuit));
-							obj.m_OnClickYes = (System.Action)System.Delegate.Combine(obj.m_OnClickYes, new System.Action(OnConfirmationClientClickYes));
-							obj.m_OnFadeOutDone = (System.Action)System.Delegate.Combine(obj.m_OnFadeOutDone, new System.Action(OnConfirmationFadeOutDone));
+							SelectSidesConfirmationWindow confirmationWindow = (SelectSidesConfirmationWindow)Singleton<WindowManager>.Instance.GetWindow(WindowID.SelectSidesConfirmationPopup);
+							confirmationWindow.Setup(m_MainControllerID);
+							confirmationWindow.OverrideMessage(LocalizationManager.GetString(LocID.UI_SureYouWantToQuit));
+							confirmationWindow.m_OnClickYes = (System.Action)System.Delegate.Combine(confirmationWindow.m_OnClickYes, new System.Action(OnConfirmationClientClickYes));
+							confirmationWindow.m_OnFadeOutDone = (System.Action)System.Delegate.Combine(confirmationWindow.m_OnFadeOutDone, new System.Action(OnConfirmationFadeOutDone));
 							break;
 						}
 					}
@@ -422,10 +422,10 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 		{
 		case WindowType.OnlineLocalPlayers:
 		{
-			int num2 = ((i_ForcedIndex == -1) ? OnlineManager.AddLocalPlayerInfo(i_ControllerID) : i_ForcedIndex);
-			if (num2 != -1)
+			int playerIndex = ((i_ForcedIndex == -1) ? OnlineManager.AddLocalPlayerInfo(i_ControllerID) : i_ForcedIndex);
+			if (playerIndex != -1)
 			{
-				m_PlayerJoins[num2].AddOnlineLocalPlayer(num2, i_ControllerID, i_ForceState);
+				m_PlayerJoins[playerIndex].AddOnlineLocalPlayer(playerIndex, i_ControllerID, i_ForceState);
 			}
 			break;
 		}
@@ -435,15 +435,15 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 			{
 				break;
 			}
-			int num = ((i_ForcedIndex != -1) ? i_ForcedIndex : CharacterSelector.GetNextAvailableIndex(force: false));
-			if (!m_PlayerJoins[num].IsSelectionInputLocked)
+			int playerIndex = ((i_ForcedIndex != -1) ? i_ForcedIndex : CharacterSelector.GetNextAvailableIndex(force: false));
+			if (!m_PlayerJoins[playerIndex].IsSelectionInputLocked)
 			{
 				if (i_ForcedIndex == -1)
 				{
-					CharacterSelector.SetAvailableIndex(num);
-					PlayerManager.AddPlayerReady(num, i_ControllerID, default(SpawnData), TeamID.NONE);
+					CharacterSelector.SetAvailableIndex(playerIndex);
+					PlayerManager.AddPlayerReady(playerIndex, i_ControllerID, default(SpawnData), TeamID.NONE);
 				}
-				m_PlayerJoins[num].AddPlayer(num, i_ControllerID, i_ForceState, i_SpawnData);
+				m_PlayerJoins[playerIndex].AddPlayer(playerIndex, i_ControllerID, i_ForceState, i_SpawnData);
 				m_PlayerAdded++;
 				OnPlayerCanPressStart(i_CanPress: false);
 				m_PressToStart.SetActive(value: false);
@@ -512,10 +512,10 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 			m_ConfirmationCoroutine = null;
 		}
 		Singleton<WindowManager>.Instance.AddWindow(WindowID.SelectSidesConfirmationPopup);
-		SelectSidesConfirmationWindow obj = (SelectSidesConfirmationWindow)Singleton<WindowManager>.Instance.GetWindow(WindowID.SelectSidesConfirmationPopup);
-		obj.Setup(m_MainControllerID);
-		obj.m_OnClickYes = (System.Action)System.Delegate.Combine(obj.m_OnClickYes, new System.Action(OnConfirmationClickYes));
-		obj.m_OnFadeOutDone = (System.Action)System.Delegate.Combine(obj.m_OnFadeOutDone, new System.Action(OnConfirmationFadeOutDone));
+		SelectSidesConfirmationWindow confirmationWindow = (SelectSidesConfirmationWindow)Singleton<WindowManager>.Instance.GetWindow(WindowID.SelectSidesConfirmationPopup);
+		confirmationWindow.Setup(m_MainControllerID);
+		confirmationWindow.m_OnClickYes = (System.Action)System.Delegate.Combine(confirmationWindow.m_OnClickYes, new System.Action(OnConfirmationClickYes));
+		confirmationWindow.m_OnFadeOutDone = (System.Action)System.Delegate.Combine(confirmationWindow.m_OnFadeOutDone, new System.Action(OnConfirmationFadeOutDone));
 		Lock(true, true, false);
 		for (int i = 0; i < m_PlayerJoins.Length; i++)
 		{
@@ -694,8 +694,8 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 
 	public void SetPlayerJoinsOnline(int i_OnlineID, byte[] i_PlayerIDs, byte[] i_ControllerIDs)
 	{
-		byte[] array = (byte[])OnlineManager.RoomCharacterIDs.Clone();
-		byte[] array2 = (byte[])OnlineManager.RoomColorIDs.Clone();
+		byte[] characterIDs = (byte[])OnlineManager.RoomCharacterIDs.Clone();
+		byte[] colorIDs = (byte[])OnlineManager.RoomColorIDs.Clone();
 		if (i_PlayerIDs == null)
 		{
 			return;
@@ -704,8 +704,8 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 		{
 			if (i_PlayerIDs[i] != byte.MaxValue)
 			{
-				int num = i_PlayerIDs[i];
-				m_PlayerJoins[num].SetOnlineSelection(i_OnlineID, array[num], array2[num], i_ControllerIDs[i]);
+				int playerIndex = i_PlayerIDs[i];
+				m_PlayerJoins[playerIndex].SetOnlineSelection(i_OnlineID, characterIDs[playerIndex], colorIDs[playerIndex], i_ControllerIDs[i]);
 			}
 		}
 	}
@@ -751,32 +751,32 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 	public int GetNextAvailableColor(out bool i_Success, int i_ColorID, bool i_Next = true, byte[] i_ColorsLocked = null)
 	{
 		i_Success = true;
-		byte[] array = ((i_ColorsLocked != null) ? i_ColorsLocked : OnlineManager.RoomColorsLocked);
-		bool flag = true;
-		int num = 8;
-		while (flag)
+		byte[] lockedColors = ((i_ColorsLocked != null) ? i_ColorsLocked : OnlineManager.RoomColorsLocked);
+		bool keepSearching = true;
+		int remainingTries = 8;
+		while (keepSearching)
 		{
-			bool flag2 = true;
-			for (int i = 0; i < array.Length; i++)
+			bool colorFree = true;
+			for (int i = 0; i < lockedColors.Length; i++)
 			{
-				if (array[i] == i_ColorID)
+				if (lockedColors[i] == i_ColorID)
 				{
-					flag2 = false;
+					colorFree = false;
 					break;
 				}
 			}
-			if (flag2)
+			if (colorFree)
 			{
 				break;
 			}
 			i_ColorID += (i_Next ? 1 : (-1));
 			i_ColorID = i_ColorID.Wrap(0, 7);
-			if (num < 0)
+			if (remainingTries < 0)
 			{
 				i_Success = false;
 				break;
 			}
-			num--;
+			remainingTries--;
 		}
 		return i_ColorID;
 	}
