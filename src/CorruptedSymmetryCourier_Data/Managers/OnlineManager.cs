@@ -224,7 +224,7 @@ public class OnlineManager : Singleton<OnlineManager>, ILobbyCallbacks
     }
 
     public static int Ping { get { return PhotonNetwork.GetPing(); } }
-    public static float PingMS { get { return PhotonNetwork.GetPing() * 0.001f; } }
+    public static float PingSeconds { get { return PhotonNetwork.GetPing() * 0.001f; } }
 
     public static bool Confirming
     {

@@ -20,7 +20,7 @@ public static class DelayedInput
 
 		if (OnlineManager.IsConnected)
 		{
-			m_CurrentDelay = Mathf.Clamp(OnlineManager.PingMS, MIN_DELAY, MAX_DELAY);
+			m_CurrentDelay = Mathf.Clamp(OnlineManager.PingSeconds, MIN_DELAY, MAX_DELAY);
 		}
 	}
 
