@@ -63,8 +63,8 @@ public class Stun : MonoBehaviourPun
 	private void Awake()
 	{
 		Player player = GetComponent<JALVIBEX.Player>();
-		player.m_OnDeath = (System.Action<int>)System.Delegate.Combine(player.m_OnDeath, new System.Action<int>(OnDeath));
-		player.m_OnInvulnerable = (System.Action<bool>)System.Delegate.Combine(player.m_OnInvulnerable, new System.Action<bool>(OnInvulnerable));
+		player.m_OnDeath += OnDeath;
+		player.m_OnInvulnerable += OnInvulnerable;
 		this.GetComponent<Dash>().m_OnDash += OnDash;
 		this.m_Animator = this.GetComponent<Animator>();
 		this.m_Rigidbody = this.GetComponent<Rigidbody>();

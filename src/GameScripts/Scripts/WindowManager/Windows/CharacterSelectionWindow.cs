@@ -304,8 +304,8 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 							SelectSidesConfirmationWindow confirmationWindow = (SelectSidesConfirmationWindow)Singleton<WindowManager>.Instance.GetWindow(WindowID.SelectSidesConfirmationPopup);
 							confirmationWindow.Setup(m_MainControllerID);
 							confirmationWindow.OverrideMessage(LocalizationManager.GetString(LocID.UI_SureYouWantToQuit));
-							confirmationWindow.m_OnClickYes = (System.Action)System.Delegate.Combine(confirmationWindow.m_OnClickYes, new System.Action(OnConfirmationClientClickYes));
-							confirmationWindow.m_OnFadeOutDone = (System.Action)System.Delegate.Combine(confirmationWindow.m_OnFadeOutDone, new System.Action(OnConfirmationFadeOutDone));
+							confirmationWindow.m_OnClickYes += OnConfirmationClientClickYes;
+							confirmationWindow.m_OnFadeOutDone += OnConfirmationFadeOutDone;
 							break;
 						}
 					}
@@ -514,8 +514,8 @@ public class CharacterSelectionWindow : BaseNavigationWindow
 		Singleton<WindowManager>.Instance.AddWindow(WindowID.SelectSidesConfirmationPopup);
 		SelectSidesConfirmationWindow confirmationWindow = (SelectSidesConfirmationWindow)Singleton<WindowManager>.Instance.GetWindow(WindowID.SelectSidesConfirmationPopup);
 		confirmationWindow.Setup(m_MainControllerID);
-		confirmationWindow.m_OnClickYes = (System.Action)System.Delegate.Combine(confirmationWindow.m_OnClickYes, new System.Action(OnConfirmationClickYes));
-		confirmationWindow.m_OnFadeOutDone = (System.Action)System.Delegate.Combine(confirmationWindow.m_OnFadeOutDone, new System.Action(OnConfirmationFadeOutDone));
+		confirmationWindow.m_OnClickYes += OnConfirmationClickYes;
+		confirmationWindow.m_OnFadeOutDone += OnConfirmationFadeOutDone;
 		Lock(true, true, false);
 		for (int i = 0; i < m_PlayerJoins.Length; i++)
 		{
