@@ -83,9 +83,9 @@ public class Snowball : AddBlowForceInteractable, ICombinable
 
         if (gameObject.GetComponent<AkGameObj>() == null)
         {
-            AkGameObj obj = gameObject.AddComponent<AkGameObj>();
-            obj.isEnvironmentAware = true;
-            obj.SetupEnvironment();
+            AkGameObj akGameObj = gameObject.AddComponent<AkGameObj>();
+            akGameObj.isEnvironmentAware = true;
+            akGameObj.SetupEnvironment();
         }
     }
 

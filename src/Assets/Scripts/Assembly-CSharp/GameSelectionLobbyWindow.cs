@@ -572,9 +572,9 @@ public class GameSelectionLobbyWindow : BaseNavigationWindow
 			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_LobbyNameGO);
 			gameObject.transform.SetParent(this.m_LobbyNamesContainer, false);
 			gameObject.transform.GetChild(0).gameObject.SetActive(false);
-			TextMeshProUGUI component = gameObject.GetComponent<TextMeshProUGUI>();
-			component.text = getAllPlayerNames[j];
-			this.m_LobbyNames.Add(component);
+			TextMeshProUGUI nameLabel = gameObject.GetComponent<TextMeshProUGUI>();
+			nameLabel.text = getAllPlayerNames[j];
+			this.m_LobbyNames.Add(nameLabel);
 		}
 	}
 

@@ -175,9 +175,9 @@ public class Stun : MonoBehaviourPun
 
 		if (i_ImpactDirection != default(Vector3))
 		{
-			Vector3 vector = i_ImpactDirection;
-			vector.y = 0f;
-			transform.forward = -vector;
+			Vector3 direction = i_ImpactDirection;
+			direction.y = 0f;
+			transform.forward = -direction;
 		}
 
 		yield break;

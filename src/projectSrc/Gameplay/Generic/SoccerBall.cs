@@ -129,10 +129,10 @@ public class SoccerBall : GenericBall
 	protected override void Awake()
 	{
 		base.Awake();
-		PlayerTag component = GetComponent<PlayerTag>();
-		if (component != null)
+		PlayerTag playerTag = GetComponent<PlayerTag>();
+		if (playerTag != null)
 		{
-			component.m_OnPlayerTagged += CheckSave;
+			playerTag.m_OnPlayerTagged += CheckSave;
 		}
 		CameraHelper.AddTarget(base.transform, 1f, 3f, 2f);
 
@@ -228,10 +228,10 @@ public class SoccerBall : GenericBall
 		}
 		if (i_IsIntroBall && go != null)
 		{
-			Geyser component = go.GetComponent<Geyser>();
-			if (component != null)
+			Geyser geyser = go.GetComponent<Geyser>();
+			if (geyser != null)
 			{
-				component.LockDirection();
+				geyser.LockDirection();
 			}
 		}
 		return go;
@@ -341,13 +341,13 @@ public class SoccerBall : GenericBall
 
 	private float CheckBallNetDot(Vector3 i_TargetPos, bool i_CheckCurrentVel = true)
 	{
-		Vector3 vector = i_TargetPos - base.transform.position;
-		if (vector.sqrMagnitude <= SqrDistanceSaveCheck)
+		Vector3 toTarget = i_TargetPos - base.transform.position;
+		if (toTarget.sqrMagnitude <= SqrDistanceSaveCheck)
 		{
-			Vector3 vector2 = (!i_CheckCurrentVel) ? m_RigidbodyHelper.PreviousVelocity.normalized : m_Rigidbody.velocity.normalized;
-			vector2.y = 0f;
-			vector2 = vector2.normalized;
-			return Vector3.Dot(vector2, new Vector3(vector.x, 0f, vector.z).normalized);
+			Vector3 direction = (!i_CheckCurrentVel) ? m_RigidbodyHelper.PreviousVelocity.normalized : m_Rigidbody.velocity.normalized;
+			direction.y = 0f;
+			direction = direction.normalized;
+			return Vector3.Dot(direction, new Vector3(toTarget.x, 0f, toTarget.z).normalized);
 		}
 		return 0f;
 	}

@@ -24,20 +24,20 @@ public class SoccerBall_Online : MonoBehaviourPun
             WwiseManager.Play(SoundID.ui_golden_double_appears, this.gameObject);
         }
 
-        SoccerBall component = base.GetComponent<SoccerBall>();
-		component.SetSpecialType(i_BallIndex, (SoccerBall.SpecialType)i_SpecialType);
+        SoccerBall soccerBall = base.GetComponent<SoccerBall>();
+		soccerBall.SetSpecialType(i_BallIndex, (SoccerBall.SpecialType)i_SpecialType);
 		if (i_IsInitial)
 		{
-			component.Reposition(i_Pos, false, null, true);
+			soccerBall.Reposition(i_Pos, false, null, true);
 		}
 		else if (OnlineManager.IsMaster)
 		{
-			component.Reposition(i_Pos, false, new System.Action(SoccerLevelManager.Instance.UpdateBallInfos), true);
+			soccerBall.Reposition(i_Pos, false, new System.Action(SoccerLevelManager.Instance.UpdateBallInfos), true);
 		}
 		else
 		{
-			component.Reposition(i_Pos, false, null, true);
+			soccerBall.Reposition(i_Pos, false, null, true);
 		}
-		SoccerLevelManager.Instance.RegisterBall(component);
+		SoccerLevelManager.Instance.RegisterBall(soccerBall);
 	}
 }

@@ -63,10 +63,10 @@ public class SoccerNet : MonoBehaviour
 	{
 		if (i_Collider.tag.Equals(ProjectUtils.BALL_TAG))
 		{
-			SoccerBall componentInParent = i_Collider.GetComponentInParent<SoccerBall>();
-			if (componentInParent != null && !m_BallsInZone.Contains(componentInParent))
+			SoccerBall ball = i_Collider.GetComponentInParent<SoccerBall>();
+			if (ball != null && !m_BallsInZone.Contains(ball))
 			{
-				m_BallsInZone.Add(componentInParent);
+				m_BallsInZone.Add(ball);
 			}
 		}
 	}
@@ -75,10 +75,10 @@ public class SoccerNet : MonoBehaviour
 	{
 		if (i_Collider.tag.Equals(ProjectUtils.BALL_TAG))
 		{
-			SoccerBall componentInParent = i_Collider.GetComponentInParent<SoccerBall>();
-			if (componentInParent != null && m_BallsInZone.Contains(componentInParent))
+			SoccerBall ball = i_Collider.GetComponentInParent<SoccerBall>();
+			if (ball != null && m_BallsInZone.Contains(ball))
 			{
-				m_BallsInZone.Remove(componentInParent);
+				m_BallsInZone.Remove(ball);
 			}
 		}
 	}
@@ -94,8 +94,8 @@ public class SoccerNet : MonoBehaviour
 		var vertices = i_Ball.Vertices;
 		for (int index = 0; index < vertices.Length; index++)
 		{
-			Vector3 vector = vertices[index];
-			if (!m_ScoreZoneCollider.bounds.Contains(vector))
+			Vector3 vertex = vertices[index];
+			if (!m_ScoreZoneCollider.bounds.Contains(vertex))
 			{
 				return false;
 			}

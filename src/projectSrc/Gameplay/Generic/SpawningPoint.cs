@@ -54,11 +54,11 @@ public class SpawningPoint : MonoBehaviour
 	{
 		if (i_Collider.gameObject.layer == LayerMask.NameToLayer("Player"))
 		{
-			PlayerGameScore component = i_Collider.GetComponent<PlayerGameScore>();
-            if (component != null && component.HasItem && component.PlayerID == m_PlayerID)
+			PlayerGameScore playerScore = i_Collider.GetComponent<PlayerGameScore>();
+            if (playerScore != null && playerScore.HasItem && playerScore.PlayerID == m_PlayerID)
 			{
 				SceneSingleton<ScoreManager>.Instance.AddScoreFeedback(m_PlayerID, 500, true, false);
-                SceneSingleton<TrophyManager>.Instance.OnTrophyReset(component.Item as Trophy);
+                SceneSingleton<TrophyManager>.Instance.OnTrophyReset(playerScore.Item as Trophy);
             }
 		}
 	}

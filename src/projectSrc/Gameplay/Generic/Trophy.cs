@@ -43,19 +43,19 @@ public class Trophy : BaseEquipable
             }
         }
 
-        Vector3 position2;
+        Vector3 spawnPosition;
         if (i_UseInitial)
         {
-            position2 = SceneSingleton<TrophyManager>.Instance.SpawnPoints[Random.Range(0, SceneSingleton<TrophyManager>.Instance.InitialSpawnPointsCount)].position;
+            spawnPosition = SceneSingleton<TrophyManager>.Instance.SpawnPoints[Random.Range(0, SceneSingleton<TrophyManager>.Instance.InitialSpawnPointsCount)].position;
         }
         else
         {
-            int index2 = Random.Range(0, SceneSingleton<TrophyManager>.Instance.SpawnPoints.Count);
-            position2 = SceneSingleton<TrophyManager>.Instance.SpawnPoints[index2].position;
+            int spawnIndex = Random.Range(0, SceneSingleton<TrophyManager>.Instance.SpawnPoints.Count);
+            spawnPosition = SceneSingleton<TrophyManager>.Instance.SpawnPoints[spawnIndex].position;
         }
-        position2 += Vector3.up * 2f;
+        spawnPosition += Vector3.up * 2f;
 
-        transform.position = position2;
+        transform.position = spawnPosition;
     }
 
 

@@ -52,9 +52,9 @@ public class AddBlowForcePlayer : AddBlowForce
 
         if (i_Collision.gameObject.layer == ProjectUtils.INTERACTABLE_VALUE || i_Collision.gameObject.layer == ProjectUtils.ENVIRONMENT_VALUE)
         {
-            AddBlowForce obj = i_Collision.gameObject.GetComponent<AddBlowForce>();
+            AddBlowForce addBlowForce = i_Collision.gameObject.GetComponent<AddBlowForce>();
 
-            if (obj != null && obj.IsMine && obj.LastPlayerID != -1)
+            if (addBlowForce != null && addBlowForce.IsMine && addBlowForce.LastPlayerID != -1)
             {
                 float forceX = i_Collision.relativeVelocity.magnitude * 0.8f;
 
@@ -73,7 +73,7 @@ public class AddBlowForcePlayer : AddBlowForce
 
                     if (OnlineManager.IsConnected)
                     {
-                        m_OnlineDispatcher.NetUpdateObject(obj.LastPlayerID, m_Rigidbody.position, newForce, false, 2);
+                        m_OnlineDispatcher.NetUpdateObject(addBlowForce.LastPlayerID, m_Rigidbody.position, newForce, false, 2);
                     }
                     else
                     {
