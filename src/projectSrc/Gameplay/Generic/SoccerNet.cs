@@ -88,7 +88,6 @@ public class SoccerNet : MonoBehaviour
 		if (i_Ball == null)
 		{
 			Debug.LogError("***Ball Is Null!!!");
-			return false;
 		}
 
 		var vertices = i_Ball.Vertices;

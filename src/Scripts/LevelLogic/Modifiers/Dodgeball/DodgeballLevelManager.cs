@@ -445,8 +445,6 @@ public class DodgeballLevelManager : TeamLevelManager
             Dodgeball l_Dodgeball = JALVIBEXUtils.RandomRemove(l_Dodgeballs);
             if (l_Dodgeball.IsAvailable(i_TeamID) && !IsAITargetingBall(l_Dodgeball.GetInstanceID(), i_TeamID))
                 return l_Dodgeball;
-            else
-                l_Dodgeballs.Remove(l_Dodgeball);
         }
 
         return null;
