@@ -223,9 +223,10 @@ public class ResultWindow : BaseWindow
         {
             if (sourceRenderers[i] is MeshRenderer || sourceRenderers[i] is SkinnedMeshRenderer)
             {
-                if (targetRenderers.Any(x => x.name.Equals(sourceRenderers[i].name)))
+                Renderer targetRenderer = targetRenderers.FirstOrDefault(x => x.name.Equals(sourceRenderers[i].name));
+                if (targetRenderer != null)
                 {
-                    targetRenderers.First(x => x.name.Equals(sourceRenderers[i].name)).sharedMaterials = sourceRenderers[i].sharedMaterials;
+                    targetRenderer.sharedMaterials = sourceRenderers[i].sharedMaterials;
                 }
             }
         }
