@@ -354,7 +354,7 @@ public class OptionsWindow : BaseNavigationWindow
                 break;
             case Option.Vibration:
                 {
-                    Singleton<GeneralOptionsManager>.Instance.UpdateVSync(i_Increase);
+                    Singleton<GeneralOptionsManager>.Instance.UpdateVibration(i_Increase);
                 }
                 break;
             case Option.VSync:
