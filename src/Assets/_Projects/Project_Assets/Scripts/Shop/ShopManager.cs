@@ -399,13 +399,13 @@ public static class ShopManager
             if (colorData != null)
             {
                 m_ColorInfos.Add(new AlternateColorInfo(colorData.m_ID, i));
+                // Free item
+                if (colorData.m_Price <= 0 && !m_SaveInfo.m_BoughtColors.Contains(colorData.m_ID))
+                {
+                    m_SaveInfo.m_BoughtColors.Add(colorData.m_ID);
+                }
+                assetBundle.Unload(false);
             }
-            // Free item
-            if (colorData.m_Price <= 0 && !m_SaveInfo.m_BoughtColors.Contains(colorData.m_ID))
-            {
-                m_SaveInfo.m_BoughtColors.Add(colorData.m_ID);
-            }
-            assetBundle.Unload(false);
         }
     }
 
@@ -472,6 +472,7 @@ public static class ShopManager
             sets[i] = m_ShopData.m_AccessoryBundles[i].LoadMain<AccessorySetData>(ref assetBundle);
 
             if (sets[i] != null)
+            {
                 for (int j = 0; j < sets[i].m_Accessories.Count; j++)
                 {
                     m_AccessoryInfos.Add(new AccessoryInfo(i, sets[i].m_ID, actualListIndex, j, sets[i].m_Accessories[j].m_ID));
@@ -482,7 +483,8 @@ public static class ShopManager
                         m_SaveInfo.m_BoughtAccessories.Add(sets[i].m_Accessories[j].m_ID);
                     }
                 }
-            assetBundle.Unload(true);
+                assetBundle.Unload(true);
+            }
         }
     }
 
